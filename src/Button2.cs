@@ -34,6 +34,7 @@ public class Button2 : MonoBehaviour {
 		Continue,
 		Howtoplay,
 		Previous,
-		Back
+		Back,
+		letsGo
 	}
 }

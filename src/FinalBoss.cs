@@ -134,7 +134,7 @@ public class FinalBoss : MonoBehaviour
 				nextState = State.move;
 			}
 			
-			if (action.facing != Enums.Facing.None)
+			if (action.facing != Enums.Facing.NONE)
 			{
 				nextFacing = action.facing;
 			}
@@ -186,7 +186,7 @@ public class FinalBoss : MonoBehaviour
 			{
 				// Snaps to the exact point, since movement stops within reachDistance of it.
 				transform.position = action.point;
-				nextFacing = action.facing != Enums.Facing.None ? action.facing : nextFacing;
+				nextFacing = action.facing != Enums.Facing.NONE ? action.facing : nextFacing;
 				if (action.type == ActionType.patrol)
 				{
 					waitTimer = waitTime;
