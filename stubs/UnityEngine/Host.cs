@@ -87,9 +87,9 @@ namespace UnityEngine
 				if (hit && mouseReleased) hit.gameObject.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
 			}
 			foreach (MonoBehaviour b in Behaviours().Where(b => !b.started).ToList()) { b.started = true; Call(b, "Start"); }
-			foreach (MonoBehaviour b in Behaviours().ToList()) Call(b, "FixedUpdate");
+			foreach (MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) Call(b, "FixedUpdate");
 			Physics.SendTriggers();
-			foreach (MonoBehaviour b in Behaviours().ToList()) Call(b, "Update");
+			foreach (MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) Call(b, "Update");
 			foreach (MonoBehaviour b in Behaviours().ToList())
 				foreach (Coroutine c in b.coroutines.ToList())
 				{
@@ -100,7 +100,7 @@ namespace UnityEngine
 			foreach (Animation a in objects.ToList().Where(o => o.live).SelectMany(o => o.components.OfType<Animation>()).ToList())
 				a.Advance(Time.deltaTime);
 			GUI.drawn.Clear();
-			foreach (MonoBehaviour b in Behaviours().ToList()) Call(b, "OnGUI");
+			foreach (MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) Call(b, "OnGUI");
 			foreach (GameObject o in objects.Where(o => o.inScene && !o.activeInHierarchy))
 				foreach (MonoBehaviour b in o.components.OfType<MonoBehaviour>()) b.coroutines.Clear();
 			RunDestroys();
