@@ -40,7 +40,7 @@ public class Creditos : MonoBehaviour {
 		
 		yield return new WaitForSeconds(planoFade.animation["FadeOUT"].clip.length);
 		
-		print("CARGA EL MENU");
+		Application.LoadLevel(Constants.LEVEL_MAINMENU);
 		
 		
 		

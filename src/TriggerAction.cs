@@ -73,10 +73,6 @@ public class TriggerAction : MonoBehaviour {
 			t.gameObject.SetActiveRecursively(true);
 		}
 		
-		// Destroy takes effect at the end of the frame, so the remaining steps of this coroutine
-		// still run.
-		Destroy(this.gameObject);
-		
 		if (!Utils2.IsEmpty(playSound)) {
 			levelManager.GetSoundManager().SendMessage("Play", playSound);
 		}

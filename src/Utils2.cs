@@ -51,8 +51,8 @@ public class Utils2 {
 	}
 	
 	public static Bounds GetBounds(Transform t) {
-	    // Starts from an empty Bounds at the origin, so the result always includes the origin.
-	    return GetBoundsRecursively(t, new Bounds());
+	    // Starts from an empty Bounds at the transform's own position.
+	    return GetBoundsRecursively(t, new Bounds(t.position, Vector3.zero));
 	}
 	
 	/// <summary>

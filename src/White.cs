@@ -950,10 +950,9 @@ public class White : MonoBehaviour
 	
 	public void OnButtonDown(ButtonId id)
 	{
-		// Plain assignment, so a press of one button clears a pending request of the other this
-		// frame.
-		wantsJump = id == ButtonId.Jump;
-		wantsAttack = id == ButtonId.Attack;
+		// Each press adds its request, as the keyboard does.
+		wantsJump |= id == ButtonId.Jump;
+		wantsAttack |= id == ButtonId.Attack;
 	}
 	public void SpriteEndAnim(Sprite _sprite)
 	{

@@ -34,8 +34,6 @@ public class Cursor : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		// Destroy runs at the end of the frame, so the Find below still executes.
-		Destroy(gameObject);
 		sprite = transform.Find("Sprite");
 	}
 	

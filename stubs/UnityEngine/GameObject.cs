@@ -123,7 +123,8 @@ namespace UnityEngine
 	public class Component : Object
 	{
 		[EngineState] internal GameObject _gameObject;
-		public GameObject gameObject { get { return _gameObject; } internal set { _gameObject = value; name = value.name; } }
+		public GameObject gameObject { get { return _gameObject; } internal set { _gameObject = value; } }
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 		public Transform transform { get { return gameObject.transform; } }
 		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 		public Renderer renderer { get { return gameObject.renderer; } }

@@ -41,6 +41,11 @@ namespace UnityEngine
 		/// <summary>Clears the scene, kept objects, prefabs, assets, scenes, time, input and prefs.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject o in objects.Concat(assets.Values.OfType<GameObject>()).SelectMany(o => o.transform.Tree()).ToList())
+			{
+				o.destroyed = true;
+				foreach (Component c in o.components) c.destroyed = true;
+			}
 			objects.Clear(); destroyQueue.Clear(); assets.Clear(); scenes.Clear(); pendingLevel = null;
 			keysHeld.Clear(); keysDown.Clear(); touches.Clear(); log.Clear(); GUI.drawn.Clear();
 			mousePressed = mouseReleased = false; guiClick = null; mousePosition = Vector3.zero;

@@ -10,7 +10,7 @@ namespace UnityEngine
 	public class Object
 	{
 		internal bool destroyed;
-		public string name;
+		public virtual string name { get; set; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 		public static implicit operator bool(Object o) { return !IsNull(o); }

@@ -1,0 +1,124 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Level play on the example's stage 1-1: flow, moves, fights, items, camera, HUD, sound.</summary>
+public class LevelTests : GameTest
+{
+	protected White hero;
+	protected LevelManager level;
+
+	protected void LoadStage()
+	{
+		Stage.Register();
+		Stage.Load();
+		hero = GameObject.FindWithTag("White").GetComponent<White>();
+		level = GameObject.FindWithTag("LevelManager").GetComponent<LevelManager>();
+	}
+
+	protected static GameObject Find(string name) { return GameObject.Find(name); }
+
+	/// <summary>Presses the mouse on the object as a player would, through the main camera.</summary>
+	protected static void Click(string name)
+	{
+		Engine.mousePosition = Camera.main.WorldToScreenPoint(Find(name).transform.position);
+		Engine.mousePressed = true;
+		Engine.Step(0.02f);
+		Engine.mouseReleased = true;
+		Engine.Step(0.02f);
+	}
+
+	protected static void Hold(KeyCode key, float seconds)
+	{
+		Engine.keysHeld.Add(key);
+		Run(seconds);
+		Engine.keysHeld.Remove(key);
+	}
+
+	protected static void Press(KeyCode key)
+	{
+		Engine.keysDown.Add(key);
+		Engine.Step(0.02f);
+	}
+
+	protected void PutHero(float x, float y = 0.5f) { hero.transform.position = new Vector3(x, y, 0); }
+
+	[Fact]
+	public void TheLevelPlaysPausesAndEnds()
+	{
+		new GameObject("Localytics").AddComponent<Localytics>().key = "k";
+		LoadStage();
+		HUD hud = Find("HUD").GetComponent<HUD>();
+		Assert.True(Find("MensajeWelcome").animation.IsPlaying("welcome-in"));
+		Assert.False(hud.showGUI);
+		Run(1);
+		Assert.True(hud.showGUI);
+
+		Press(KeyCode.Escape);
+		Engine.Step(0.02f);
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(Find("MenuPause").active);
+		Click("Resume");
+		Engine.Step(0.02f);
+		Assert.Equal(1, Time.timeScale);
+		Assert.Null(Find("MenuPause"));
+
+		PutHero(25.5f);
+		Run(5);
+		Assert.True(Logged("On level completed"));
+		Assert.Equal(Enums.StageLock.JustUnlocked, GameState.GetStageLock(1, 2));
+		Assert.True(GameState.GetGameSaved());
+		Assert.Equal(2, GameState.GetCurrentStage());
+		Assert.True(Logged("Localytics event CompletedLevel-01-01 coins=000 hearts=3"));
+		Assert.Equal(Constants.LEVEL_MAP, Constants.nivelACargar);
+		Assert.Equal(Constants.LEVEL_EMPTY, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void ExitFromThePauseMenuAsksThenGoesToTheMap()
+	{
+		LoadStage();
+		Run(1);
+		Click("PauseButton");
+		Engine.Step(0.02f);
+		Assert.Equal(0, Time.timeScale);
+		Click("Exit");
+		Engine.Step(0.02f);
+		Assert.True(Find("Confirm").active);
+		Click("No");
+		Engine.Step(0.02f);
+		Assert.Null(Find("Confirm"));
+		Click("Exit");
+		Click("Yes");
+		Run(2);
+		Assert.Equal(1, Time.timeScale);
+		Assert.True(GameState.GetGameSaved());
+		Assert.Equal(Constants.LEVEL_MAP, Constants.nivelACargar);
+		Assert.Equal(Constants.LEVEL_EMPTY, Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void RestartAndDeathReloadTheStageWithCoinsKept()
+	{
+		LoadStage();
+		Run(1);
+		Hold(KeyCode.RightArrow, 3);
+		Assert.Equal(3, hero.coins);
+		hero.SendMessage("OnAttackHit", new Structs.AttackHit { instantKill = true });
+		Run(4);
+		Assert.Equal(Stage.Scene, Application.loadedLevelName);
+		Run(0.5f);
+		hero = GameObject.FindWithTag("White").GetComponent<White>();
+		Assert.Equal(3, hero.hitsLeft);
+		Assert.Equal(0, hero.coins);
+		Assert.Null(Find("Coin1"));
+		Assert.NotNull(Find("Heart"));
+
+		Run(1);
+		Press(KeyCode.Escape);
+		Click("Restart");
+		Run(2);
+		Assert.True(Logged("PASA POR ESCENA VACIA"));
+		Assert.Equal(Stage.Scene, Application.loadedLevelName);
+	}
+}
