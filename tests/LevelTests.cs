@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Level play on the example's stage 1-1: flow, moves, fights, items, camera, HUD, sound.</summary>
-public class LevelTests : GameTest
+/// <summary>Tests on the example's stage 1-1, built as the game reaches it.</summary>
+public abstract class StageTest : GameTest
 {
 	protected White hero;
 	protected LevelManager level;
@@ -42,7 +42,11 @@ public class LevelTests : GameTest
 	}
 
 	protected void PutHero(float x, float y = 0.5f) { hero.transform.position = new Vector3(x, y, 0); }
+}
 
+/// <summary>Job 10: a level played through.</summary>
+public class LevelTests : StageTest
+{
 	[Fact]
 	public void TheLevelPlaysPausesAndEnds()
 	{

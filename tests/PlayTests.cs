@@ -1,0 +1,275 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The hero's moves and fights, items and powers, camera, HUD and sound on stage 1-1.</summary>
+public class PlayTests : StageTest
+{
+	public PlayTests()
+	{
+		LoadStage();
+		Run(1);
+	}
+
+	float X { get { return hero.transform.position.x; } }
+	float Y { get { return hero.transform.position.y; } }
+	Sprite AttackSprite { get { return hero.attackSprite; } }
+
+	[Fact]
+	public void TheHeroRunsTurnsJumpsAndFallsOffEdges()
+	{
+		Hold(KeyCode.LeftArrow, 0.5f);
+		float slow = X;
+		Assert.True(slow < 0);
+		Assert.True(hero.attackArea.transform.localPosition.x < 0);
+		Assert.Equal(-1, hero.sprite.renderer.material.GetTextureScale("_MainTex").x);
+		Hold(KeyCode.RightArrow, 1);
+		Assert.True(hero.attackArea.transform.localPosition.x > 0);
+		float x = X;
+		Hold(KeyCode.RightArrow, 1);
+		Assert.True(X - x > 1 && X - x <= hero.runSpeedMax);
+		Press(KeyCode.A);
+		Run(0.2f);
+		Assert.True(Y > 1);
+		Run(1.5f);
+		Assert.Equal(0.5f, Y, 2);
+
+		PutHero(-5.2f);
+		Hold(KeyCode.LeftArrow, 1);
+		Assert.True(Y < -1);
+	}
+
+	[Fact]
+	public void FreezeStopsAllInputAndLookingDownPansTheCamera()
+	{
+		MoveCamera moveCamera = Find("MoveCamera").GetComponent<MoveCamera>();
+		Hold(KeyCode.DownArrow, 1);
+		Assert.True(moveCamera.moveValue.y < -0.5f);
+		hero.Freeze();
+		Hold(KeyCode.RightArrow, 1);
+		Assert.Equal(0, X, 1);
+	}
+
+	[Fact]
+	public void AMovingPlatformCarriesTheHero()
+	{
+		GameObject platform = Stage.Child(null, "Plataforma", -20, 5);
+		Stage.Box(platform, 3, 1, false, Constants.LayerMovingPlatforms);
+		PlataformaMovil pm = platform.AddComponent<PlataformaMovil>();
+		pm.point1 = Stage.Child(null, "P1", -20, 5).transform;
+		pm.point2 = Stage.Child(null, "P2", -10, 5).transform;
+		pm.speed = 2;
+		PutHero(-20, 6);
+		Run(2);
+		Assert.True(platform.transform.position.x > -17);
+		Assert.Equal(platform.transform.position.x + 0.0f, X, 0);
+		Assert.Equal(6, Y, 1);
+	}
+
+	[Fact]
+	public void RunningIntoABoxPushesIt()
+	{
+		GameObject box = Stage.Child(null, "Caja", 2, 0.2f);
+		box.tag = "Box";
+		box.layer = Constants.LayerBoxes;
+		CharacterController cc = box.AddComponent<CharacterController>();
+		cc.radius = 0.2f;
+		cc.height = 0.4f;
+		Box b = box.AddComponent<Box>();
+		b.sprite = Stage.SpriteChild(box, "Sprite", "box-idle", 1f, null, "box-appear", 0.3f, null, "box-dissapear", 0.3f, "OnEndAnim");
+		Hold(KeyCode.RightArrow, 2.5f);
+		Assert.True(box.transform.position.x > 2.5f);
+	}
+
+	[Fact]
+	public void SteepGroundSlidesAndBoundsStartAtThePlatform()
+	{
+		Run(0.5f);
+		float x = X;
+		hero.SendMessage("OnControllerColliderHit", new ControllerColliderHit
+		{
+			collider = Find("Ground").collider, normal = new Vector3(0.9f, 0.436f, 0), point = hero.transform.position
+		});
+		Engine.Step(0.02f);
+		Assert.True(X > x + 0.02f);
+
+		GameObject low = Stage.Child(null, "Low", 0, -10);
+		Stage.Box(low, 4, 1);
+		Assert.Equal(-9.5f, Utils2.GetBounds(low.transform).max.y, 3);
+	}
+
+	[Fact]
+	public void TheAttackComboPlaysOneTwoThree()
+	{
+		Press(KeyCode.S);
+		Assert.True(AttackSprite.animation.IsPlaying("white-ataque1"));
+		Assert.True(hero.attackArea.collider.enabled);
+		Press(KeyCode.S);
+		Run(0.4f);
+		Assert.True(AttackSprite.animation.IsPlaying("white-ataque2"));
+		Assert.True(hero.attackArea2.collider.enabled);
+		Press(KeyCode.S);
+		Run(0.4f);
+		Assert.True(AttackSprite.animation.IsPlaying("white-ataque3"));
+		Run(0.5f);
+		Assert.False(hero.attackArea.collider.enabled);
+		Assert.False(hero.attackArea2.collider.enabled);
+	}
+
+	[Fact]
+	public void WithFireEachAttackShootsAShotThatHitsAndSparks()
+	{
+		hero.OnPower(Enums.Power.Fire);
+		PutHero(10.5f);
+		Run(0.1f);
+		Press(KeyCode.S);
+		GameObject shot = GameObject.Find("Disparo(Clone)");
+		Assert.NotNull(shot);
+		Assert.Equal(Enums.Facing.RIGHT, shot.GetComponent<Disparo>().facing);
+		Run(0.5f);
+		Assert.True(GameObject.Find("Sparks(Clone)"));
+		Assert.True(Logged("AudioSource.Play sound17"));
+	}
+
+	[Fact]
+	public void EnemyHitsKnockBackBlinkAndTheLastOneKills()
+	{
+		EnemigoArania spider = Find("Arania").GetComponent<EnemigoArania>();
+		PutHero(spider.transform.position.x - 0.5f);
+		Run(0.1f);
+		Assert.Equal(2, hero.hitsLeft);
+		Assert.Equal("hearts2", Find("HUD").GetComponent<HUD>().heart.mainTexture.name);
+		bool blinked = false;
+		for (int i = 0; i < 60; i++)
+		{
+			Engine.Step(0.02f);
+			blinked |= !hero.sprite.renderer.enabled;
+			PutHero(spider.transform.position.x - 0.5f);
+		}
+		Assert.True(blinked);
+		Assert.Equal(2, hero.hitsLeft);
+
+		hero.hitsLeft = 1;
+		PutHero(-2);
+		Run(hero.invulnerableTime + hero.hittedTime);
+		hero.OnAttackHit(new Structs.AttackHit());
+		Engine.Step(0.02f);
+		Assert.Equal(0, hero.hitsLeft);
+		Assert.True(hero.sprite.animation.IsPlaying("white-muere"));
+		Run(3);
+		Assert.Equal(3, GameObject.FindWithTag("White").GetComponent<White>().hitsLeft);
+	}
+
+	[Fact]
+	public void HeartsNeverPassTheMaximumAndPowersLastTheirTime()
+	{
+		hero.OnItem(Enums.Items.Life);
+		Assert.Equal(3, hero.hitsLeft);
+		hero.hitsLeft = 2;
+		hero.OnItem(Enums.Items.Life);
+		Assert.Equal(3, hero.hitsLeft);
+
+		hero.OnPower(Enums.Power.Speed);
+		Run(hero.powerTime - 1);
+		Assert.Equal(hero.powerRunSpeed, hero.GetMaxRunSpeed());
+		hero.OnPower(Enums.Power.Speed);
+		Run(2);
+		Assert.Equal(hero.powerRunSpeed, hero.GetMaxRunSpeed());
+		Run(hero.powerTime);
+		Assert.Equal(hero.runSpeedMax, hero.GetMaxRunSpeed());
+		hero.OnPower(Enums.Power.Jump);
+		Engine.Step(0.02f);
+		Assert.Equal(hero.powerJumpSpeed, hero.GetJumpSpeed());
+	}
+
+	[Fact]
+	public void TheCameraFollowsPansAndStaysInsideTheStage()
+	{
+		Transform cam = Camera.main.transform;
+		Hold(KeyCode.RightArrow, 2);
+		Run(1);
+		Assert.Equal(X + 2, cam.position.x, 1);
+
+		Camera.main.GetComponent<MainCamera>().disableLimits = false;
+		PutHero(-4);
+		Run(1);
+		float left = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).x;
+		Assert.Equal(-5, left, 1);
+
+		Vector3 start = Camera.main.WorldToScreenPoint(Find("MoveCamera").transform.position);
+		Engine.touches.Add(new Touch { fingerId = 1, position = start, phase = TouchPhase.Began });
+		Engine.Step(0.02f);
+		Engine.touches[0] = new Touch { fingerId = 1, position = start + new Vector3(0, -300, 0), phase = TouchPhase.Moved };
+		Engine.Step(0.02f);
+		Assert.True(Find("MoveCamera").GetComponent<MoveCamera>().moveValue.y < -1);
+	}
+
+	[Fact]
+	public void TheHudShowsHeartsCoinsAndHidesButThePauseButton()
+	{
+		Hold(KeyCode.RightArrow, 3);
+		Engine.Step(0.02f);
+		Assert.Contains(GUI.drawn, d => d.text == "003");
+		HUD hud = Find("HUD").GetComponent<HUD>();
+		hud.dontHidePauseButton = true;
+		hud.showGUI = false;
+		Engine.Step(0.02f);
+		Assert.False(Find("JumpButton").renderer.enabled);
+		Assert.True(Find("PauseButton").renderer.enabled);
+		Assert.DoesNotContain(GUI.drawn, d => d.text == "003");
+		hud.showGUI = true;
+		Engine.Step(0.02f);
+		Assert.True(Find("JumpButton").collider.enabled);
+	}
+
+	[Fact]
+	public void TouchControlsDriveTheHero()
+	{
+		Vector3 stick = Camera.main.WorldToScreenPoint(Find("Joystick").transform.position);
+		Engine.touches.Add(new Touch { fingerId = 3, position = stick, phase = TouchPhase.Began });
+		Engine.Step(0.02f);
+		Engine.touches[0] = new Touch { fingerId = 3, position = stick - new Vector3(200, 0, 0), phase = TouchPhase.Moved };
+		Run(1);
+		Assert.Equal(-1, hero.joystick.inputValue.x, 2);
+		Assert.True(X < -0.3f);
+		Engine.touches.Clear();
+		Engine.Step(0.02f);
+		Assert.Equal(0, hero.joystick.inputValue.x);
+
+		Run(1);
+		hero.OnButtonDown(ButtonId.Jump);
+		hero.OnButtonDown(ButtonId.Attack);
+		Engine.Step(0.02f);
+		Assert.True(AttackSprite.animation.IsPlaying("white-ataque1"));
+		Run(0.2f);
+		Assert.True(Y > 1);
+		Run(2);
+		Click("JumpButton");
+		Run(0.2f);
+		Assert.True(Y > 1);
+	}
+
+	[Fact]
+	public void SoundsPlayAtTheCameraAndStepsOneAtATime()
+	{
+		SoundManager sm = level.GetSoundManager().GetComponent<SoundManager>();
+		sm.Play("coin");
+		GameObject shot = Camera.main.transform.Find("One shot audio").gameObject;
+		Assert.Equal("sound0", shot.audio.clip.name);
+		Assert.Equal(0.7f, shot.audio.volume);
+		sm.Play("whiteWalking");
+		sm.Play("whiteWalking");
+		Assert.Equal(1, Engine.log.Count(l => l == "AudioSource.Play sound16 on One shot audio"));
+		Run(0.4f);
+		sm.Play("whiteWalking");
+		Assert.True(Logged("AudioSource.Play sound15"));
+
+		sm.SetPlayMusicOffset(12);
+		sm.PlayMusic(1);
+		Assert.Equal(12, Camera.main.audio.time);
+		sm.PlayMusic(1);
+		Assert.Equal(0, Camera.main.audio.time);
+		sm.PlayMusic(0);
+		Assert.False(Camera.main.audio.isPlaying);
+	}
+}
