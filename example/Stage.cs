@@ -163,6 +163,7 @@ public static class Stage
 			"white-poder-salto", 1f, null, "white-poder-velocidad", 1f, null);
 		white.attackArea = AttackArea(hero, "AttackArea", 0.6f);
 		white.attackArea2 = AttackArea(hero, "AttackArea2", -0.6f);
+		white.attackArea2.collider.enabled = false;
 		white.markerShoot = Child(hero, "MarkerShoot", 0.5f, 0.1f).transform;
 		white.groundRaycastFront = Child(hero, "GroundFront", 0.2f, -0.45f).transform;
 		white.groundRaycastBack = Child(hero, "GroundBack", -0.2f, -0.45f).transform;
@@ -326,7 +327,7 @@ public static class Stage
 		return spider;
 	}
 
-	static GameObject ShotPrefab()
+	public static GameObject ShotPrefab()
 	{
 		GameObject sparks = new GameObject("Sparks");
 		sparks.AddComponent<Renderer>();

@@ -228,13 +228,13 @@ public class EnemigoDisparador : MonoBehaviour {
 					//disparo sentido al contrario
 					if(facing == Enums.Facing.LEFT) {
 
-						facing = Enums.Facing.RIGHT;
+						nextFacing = Enums.Facing.RIGHT;
 
 					}
 
 					else {
 
-						facing = Enums.Facing.LEFT;
+						nextFacing = Enums.Facing.LEFT;
 
 					}
 					
