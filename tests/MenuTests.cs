@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 4 to 7, credits (29) and 30: the menu scene, built as the engine would load it.</summary>
-public class MenuTests : GameTest
+/// <summary>The menu scenes' objects, built as the engine would load them.</summary>
+public abstract class MenuScene : GameTest
 {
 	protected MenuManager manager;
 	protected const float Frame = 0.02f;
 
-	public MenuTests()
+	protected MenuScene()
 	{
 		foreach (string scene in new[] { Constants.LEVEL_MAINMENU, Constants.LEVEL_MAP, Constants.LEVEL_INTRO })
 			Engine.RegisterScene(scene, () => { });
@@ -222,6 +222,11 @@ public class MenuTests : GameTest
 		Run(1);
 	}
 
+}
+
+/// <summary>Jobs 4 to 7, credits (29) and 30.</summary>
+public class MenuTests : MenuScene
+{
 	[Fact]
 	public void TitleLeadsToTheMainMenuItsScreensAndANewGame()
 	{
@@ -376,17 +381,6 @@ public class MenuTests : GameTest
 		Engine.Step(Frame);
 		Assert.Equal("label-es", label.renderer.material.mainTexture.name);
 		Assert.Equal("tb2-es", button.GetComponent<Boton>().texture2.name);
-	}
-
-	[Fact]
-	public void ADisabledButtonReportsNothing()
-	{
-		ToMainMenu();
-		Click("Continue");
-		Run(1);
-		Click("Info");
-		Run(0.5f);
-		Assert.True(Logged("Menu credits start"));
 	}
 
 	GameObject Fade(string name)

@@ -1,5 +1,5 @@
 // A plain stand-in for the engine's downloads: WWW reads a file:// URL or fetches an http:// URL
-// on this machine, done at the earliest on the next frame; an asset bundle is a text file naming
+// on this machine, done two frames after it starts; an asset bundle is a text file naming
 // one asset per line; Caching remembers what was downloaded in the run (shared/ENGINE.md).
 using System;
 using System.Collections.Generic;
@@ -30,7 +30,7 @@ namespace UnityEngine
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
-		public bool isDone { get { return Engine.frameCount > startFrame; } }
+		public bool isDone { get { return Engine.frameCount > startFrame + 1; } }
 		public float progress { get { return isDone ? 1 : 0; } }
 		public string error { get { return isDone ? failure : null; } }
 		public AssetBundle assetBundle { get { return isDone ? bundle : null; } }
