@@ -50,4 +50,33 @@ public class GameStateTests : GameTest
 		}
 		finally { Flags.isLiteVersion = false; }
 	}
+
+	[Fact]
+	public void ShareLocksAndCheatsOverrideWhatIsSaved()
+	{
+		Assert.False(GameState.GetFacebookLock(1, 2));
+		Flags.hasFacebookLocks = true;
+		try
+		{
+			Assert.True(GameState.GetFacebookLock(1, 2));
+			Assert.False(GameState.GetFacebookLock(1, 1));
+			GameState.SetFacebookLock(1, 2, false);
+			Assert.False(GameState.GetFacebookLock(1, 2));
+			Assert.True(GameState.GetFacebookLock(1, 3));
+
+			Flags.enableCheats = Flags.allLevelsUnlocked = Flags.noCoinLocks = Flags.hasAllCoins = true;
+			Assert.Equal(Enums.StageLock.Unlocked, GameState.GetStageLock(3, 5));
+			Assert.False(GameState.GetFacebookLock(1, 3));
+			Assert.Equal(Enums.CoinsLock.None, GameState.GetCoinsLock(1, 5));
+			Assert.Equal(Constants.CoinsPerStage, GameState.CollectedCoinsInStage(2, 2));
+			Flags.hasAllCoins = false;
+			Flags.has200Coins = true;
+			Assert.Equal(200, GameState.CollectedCoinsTotal());
+		}
+		finally
+		{
+			Flags.hasFacebookLocks = Flags.enableCheats = Flags.allLevelsUnlocked = Flags.noCoinLocks = Flags.hasAllCoins = Flags.has200Coins = false;
+		}
+		Assert.Equal(Enums.CoinsLock.Needs1, GameState.GetCoinsLock(1, 5));
+	}
 }

@@ -28,7 +28,6 @@ public class MapTests : MenuScene
 
 	void Bundle(string name, params string[] assets) { File.WriteAllLines(Path.Combine(folder, name), assets); }
 
-	static string[] Texts(string text) { return new[] { text, text + " (es)", text + " (jp)" }; }
 
 	static void BuildDownload()
 	{
@@ -143,85 +142,6 @@ public class MapTests : MenuScene
 		Assert.True(Logged("Instantiating from bundle"));
 	}
 
-	protected MenuMap map;
-
-	GameObject Confirm(GameObject parent, string name)
-	{
-		GameObject go = Stage.Child(parent, name, 0, 0, -3);
-		Stage.Anim(go, "confirm-in", 0.2f, "OnAnimEnd", "confirm-out", 0.2f, "OnAnimEnd");
-		go.AddComponent<MenuConfirm>();
-		Stage.Box(Plain(go, "Fader"), 20, 20);
-		Button(go, name + "Yes", ButtonId.Yes, -1, -2);
-		Button(go, name + "No", ButtonId.No, 1, -2);
-		return go;
-	}
-
-	/// <summary>The map scene: three worlds of five stage buttons with their lock icons.</summary>
-	protected void BuildMap()
-	{
-		RegisterMusic();
-		Stage.Camera("Main Camera", null);
-		GameObject root = new GameObject("MenuMap");
-		Stage.Anim(root, "menu-map-in", 0.2f, "OnAnimend2", "menu-map-out", 0.2f, "OnAnimend2",
-			"menu-map-world-1-to-2", 0.2f, "OnAnimend2", "menu-map-world-1-to-3", 0.2f, "OnAnimend2", "menu-map-world-2-to-1", 0.2f, "OnAnimend2",
-			"menu-map-world-2-to-3", 0.2f, "OnAnimend2", "menu-map-world-3-to-1", 0.2f, "OnAnimend2", "menu-map-world-3-to-2", 0.2f, "OnAnimend2");
-		map = root.AddComponent<MenuMap>();
-		map.labelStyle = new GUIStyle();
-		map.totalCoins1 = Stage.Child(root, "Total1", 3, 3).transform;
-		map.totalCoins2 = Stage.Child(root, "Total2", 4, 2.5f).transform;
-		map.flechaDerecha = Plain(root, "Next", 5, 0).transform;
-		map.flechaIzquierda = Plain(root, "Previous", -5, 0).transform;
-		map.flechaDerecha.gameObject.AddComponent<Boton>().id = ButtonId.nextWorld;
-		map.flechaIzquierda.gameObject.AddComponent<Boton>().id = ButtonId.previousWorld;
-		Stage.Box(map.flechaDerecha.gameObject, 1, 1);
-		Stage.Box(map.flechaIzquierda.gameObject, 1, 1);
-		Button(root, "Exit", ButtonId.exit, -5, 3.5f);
-		map.confirm = Confirm(root, "Confirm").transform;
-		map.confirmNoCoins = Confirm(root, "NoCoins").transform;
-		map.confirmFacebook = Confirm(root, "ShareConfirm").transform;
-		map.fader = Plain(root, "Fader").transform;
-		GameObject buy = Stage.Child(root, "PantallaBuy", 0, 0, -4);
-		map.pantallaBuy = buy.AddComponent<PantallaBuyLite>();
-		GameObject close = Plain(buy, "Close", 2, 2);
-		Stage.Box(close, 1, 1);
-		BotonLite bl = close.AddComponent<BotonLite>();
-		bl.pantalla = map.pantallaBuy;
-		buy.SetActiveRecursively(false);
-		Transform[] worlds = new Transform[3];
-		for (int w = 1; w <= 3; w++)
-		{
-			GameObject world = Stage.Child(root, "Mundo" + w, 20 * (w - 1), 0);
-			MenuMapWorld mw = world.AddComponent<MenuMapWorld>();
-			mw.world = w;
-			mw.labelStyle = new GUIStyle();
-			mw.moscas = new Transform[5];
-			mw.coinPositions = new Transform[5];
-			mw.coinPositions2 = new Transform[5];
-			for (int s = 1; s <= 5; s++)
-			{
-				Boton b = Button(world, "BotonNivel-" + w + "-" + s, (ButtonId)((int)ButtonId.Mosca1 + s - 1), -4 + 2 * s, 0);
-				b.texture1 = new Texture2D { name = "mosca" };
-				b.texture2 = new Texture2D { name = "mosca-current" };
-				foreach (string icon in new[] { "Locked", "Unlocked", "Coins1", "Coins2", "Coins3", "Facebook" }) Plain(b.gameObject, icon);
-				mw.moscas[s - 1] = b.transform;
-				mw.coinPositions[s - 1] = Stage.Child(b.gameObject, "CoinA", 0, -1).transform;
-				mw.coinPositions2[s - 1] = Stage.Child(b.gameObject, "CoinB", 0.5f, -1.3f).transform;
-			}
-			worlds[w - 1] = world.transform;
-		}
-		map.world1 = worlds[0];
-		map.world2 = worlds[1];
-		map.world3 = worlds[2];
-	}
-
-	static string Icon(int world, int stage)
-	{
-		foreach (Transform icon in GameObject.Find("BotonNivel-" + world + "-" + stage).transform)
-			if (icon.renderer != null && icon.renderer.enabled) return icon.name;
-		return null;
-	}
-
-	protected static void Press(string name) { GameObject.Find(name).SendMessage("OnMouseDown"); }
 
 	[Fact]
 	public void TheMapShowsLocksCoinsAndLoadsOpenStages()
