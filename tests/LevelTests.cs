@@ -42,6 +42,20 @@ public abstract class StageTest : GameTest
 	}
 
 	protected void PutHero(float x, float y = 0.5f) { hero.transform.position = new Vector3(x, y, 0); }
+
+	/// <summary>A pushable box standing on the ground at x.</summary>
+	protected static Box Crate(float x)
+	{
+		GameObject go = Stage.Child(null, "Caja", x, 0.2f);
+		go.tag = "Box";
+		go.layer = Constants.LayerBoxes;
+		CharacterController cc = go.AddComponent<CharacterController>();
+		cc.radius = 0.2f;
+		cc.height = 0.4f;
+		Box box = go.AddComponent<Box>();
+		box.sprite = Stage.SpriteChild(go, "Sprite", "box-idle", 1f, null, "box-appear", 0.3f, null, "box-dissapear", 0.3f, "OnEndAnim");
+		return box;
+	}
 }
 
 /// <summary>Job 10: a level played through.</summary>

@@ -69,14 +69,7 @@ public class PlayTests : StageTest
 	[Fact]
 	public void RunningIntoABoxPushesIt()
 	{
-		GameObject box = Stage.Child(null, "Caja", 2, 0.2f);
-		box.tag = "Box";
-		box.layer = Constants.LayerBoxes;
-		CharacterController cc = box.AddComponent<CharacterController>();
-		cc.radius = 0.2f;
-		cc.height = 0.4f;
-		Box b = box.AddComponent<Box>();
-		b.sprite = Stage.SpriteChild(box, "Sprite", "box-idle", 1f, null, "box-appear", 0.3f, null, "box-dissapear", 0.3f, "OnEndAnim");
+		GameObject box = Crate(2).gameObject;
 		Hold(KeyCode.RightArrow, 2.5f);
 		Assert.True(box.transform.position.x > 2.5f);
 	}

@@ -253,14 +253,8 @@ public class StageObjectTests : StageTest
 	[Fact]
 	public void ABoxHitFarFromItsSpawnComesBack()
 	{
-		GameObject go = Stage.Child(null, "Caja", 30, 0.2f);
-		go.tag = "Box";
-		go.layer = Constants.LayerBoxes;
-		CharacterController cc = go.AddComponent<CharacterController>();
-		cc.radius = 0.2f;
-		cc.height = 0.4f;
-		Box box = go.AddComponent<Box>();
-		box.sprite = Stage.SpriteChild(go, "Sprite", "box-idle", 1f, null, "box-appear", 0.3f, null, "box-dissapear", 0.3f, "OnEndAnim");
+		Box box = Crate(30);
+		GameObject go = box.gameObject;
 		Run(0.1f);
 		box.OnAttackHit(new Structs.AttackHit());
 		Run(0.1f);

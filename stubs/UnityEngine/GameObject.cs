@@ -17,7 +17,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -142,7 +141,6 @@ namespace UnityEngine
 		public void SendMessageUpwards(string method) { gameObject.SendMessageUpwards(method); }
 		public void SendMessageUpwards(string method, object value) { gameObject.SendMessageUpwards(method, value); }
 		public void SendMessageUpwards(string method, object value, SendMessageOptions options) { gameObject.SendMessageUpwards(method, value, options); }
-		public void BroadcastMessage(string method, object value, SendMessageOptions options) { gameObject.BroadcastMessage(method, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -168,7 +166,6 @@ namespace UnityEngine
 			if (keepWorld) position = world;
 		}
 		public Transform root { get { return _parent == null ? this : _parent.root; } }
-		public int childCount { get { return children.Count; } }
 		public Vector3 position
 		{
 			get { return _parent == null ? localPosition : _parent.TransformPoint(localPosition); }

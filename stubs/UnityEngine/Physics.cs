@@ -46,8 +46,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
-		public float distance;
 		public Transform transform { get { return collider.transform; } }
 	}
 
@@ -130,7 +128,7 @@ namespace UnityEngine
 				if (enter >= 0 && enter <= distance && enter < best)
 				{
 					best = enter;
-					hitInfo = new RaycastHit { collider = c, distance = enter, point = origin + dir * enter };
+					hitInfo = new RaycastHit { collider = c };
 				}
 			}
 			return hitInfo.collider != null;
