@@ -36,7 +36,7 @@ public abstract class MenuScene : GameTest
 		return b;
 	}
 
-	protected static GameObject Plain(GameObject parent, string name, float x = 0, float y = 0)
+	internal static GameObject Plain(GameObject parent, string name, float x = 0, float y = 0)
 	{
 		GameObject go = Stage.Child(parent, name, x, y);
 		go.AddComponent<Renderer>();
@@ -405,6 +405,7 @@ public class MenuTests : MenuScene
 		Engine.keysDown.Add(KeyCode.Escape);
 		Engine.Step(Frame);
 		Assert.True(Logged("Application.Quit"));
+		PlayerPrefs.SetInt("gameSaved", 1);
 		Click("Continue");
 		Run(1);
 		Assert.Equal("", Application.loadedLevelName);

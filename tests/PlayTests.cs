@@ -179,9 +179,12 @@ public class PlayTests : StageTest
 	public void TheCameraFollowsPansAndStaysInsideTheStage()
 	{
 		Transform cam = Camera.main.transform;
+		GameObject plane = MenuScene.Plain(null, "Plane");
+		Camera.main.GetComponent<MainCamera>().scrollPlanes = new[] { new MainCamera.ScrollPlane { transform = plane.transform, factorX = 0.1f } };
 		Hold(KeyCode.RightArrow, 2);
 		Run(1);
 		Assert.Equal(X + 2, cam.position.x, 1);
+		Assert.Equal(0.1f * cam.position.x, plane.renderer.material.GetTextureOffset("_MainTex").x, 3);
 
 		Camera.main.GetComponent<MainCamera>().disableLimits = false;
 		PutHero(-4);
@@ -213,6 +216,12 @@ public class PlayTests : StageTest
 		hud.showGUI = true;
 		Engine.Step(0.02f);
 		Assert.True(Find("JumpButton").collider.enabled);
+
+		GameObject left = Stage.Child(null, "LeftItem", -6, 0);
+		hud.alignItemsLeft = new[] { left.transform };
+		Camera.main.aspect = 16f / 9;
+		hud.DoAlignItems();
+		Assert.Equal(-5 * 16f / 9 + 2f / 3, left.transform.position.x, 3);
 	}
 
 	[Fact]
