@@ -318,7 +318,7 @@ public static class Stage
 		spider.sprite = SpriteChild(go, "Sprite", "enemigo-arania-caminar", 1f, null, "enemigo-arania-stand", 1f, null,
 			"enemigo-arania-atontado", 0.4f, "OnEndAnim", "enemigo-arania-morir", 0.4f, "OnEndAnim");
 		GameObject area = Child(go, "AttackArea", 0, 0);
-		Box(area, 0.6f, 0.6f, true);
+		Box(area, 1.2f, 0.6f, true);
 		spider.attackArea = area.AddComponent<AttackArea>();
 		GameObject detect = Child(go, "DetectArea", 0, 0);
 		Box(detect, 5, 2, true);

@@ -1,6 +1,7 @@
 // A plain stand-in for the share and sign-in plug-in (FacebookAndroid, FacebookManager): no
 // service stands behind it. It keeps one session in memory, logs each post and dialog, answers
-// through the plug-in's events, and fails graph requests and dialogs without a session.
+// through the plug-in's events, and fails graph requests and dialogs without a session; the host
+// may refuse a sign-in or the publish permission as the player would.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,6 +18,8 @@ public static class FacebookManager
 	public static event Action<bool> facebookComposerCompletedEvent;
 
 	internal static void SessionOpened() { if (sessionOpenedEvent != null) sessionOpenedEvent(); }
+	internal static void LoginFailed(string e) { if (loginFailedEvent != null) loginFailedEvent(e); }
+	internal static void ReauthorizationFailed(string e) { if (reauthorizationFailedEvent != null) reauthorizationFailedEvent(e); }
 	internal static void ReauthorizationSucceeded() { if (reauthorizationSucceededEvent != null) reauthorizationSucceededEvent(); }
 	internal static void GraphRequestCompleted(object o) { if (graphRequestCompletedEvent != null) graphRequestCompletedEvent(o); }
 	internal static void GraphRequestFailed(string e) { if (graphRequestFailedEvent != null) graphRequestFailedEvent(e); }
@@ -29,11 +32,14 @@ public static class FacebookAndroid
 	static List<string> permissions;
 	/// <summary>The host's friends, as id and name, that me/friends answers with.</summary>
 	public static readonly List<KeyValuePair<string, string>> friends = new List<KeyValuePair<string, string>>();
+	/// <summary>The host, standing in for the player, refuses to sign in or to grant publishing.</summary>
+	public static bool refuseLogin, refusePublish;
 
 	public static void init() { Debug.Log("FacebookAndroid.init"); }
 
 	public static void login()
 	{
+		if (refuseLogin) { FacebookManager.LoginFailed("refused"); return; }
 		permissions = new List<string> { "read_stream" };
 		Debug.Log("FacebookAndroid.login");
 		FacebookManager.SessionOpened();
@@ -41,6 +47,7 @@ public static class FacebookAndroid
 
 	public static void reauthorizeWithPublishPermissions(string[] publish, FacebookSessionDefaultAudience audience)
 	{
+		if (refusePublish) { FacebookManager.ReauthorizationFailed("refused"); return; }
 		permissions.AddRange(publish);
 		Debug.Log("FacebookAndroid.reauthorize " + string.Join(",", publish));
 		FacebookManager.ReauthorizationSucceeded();

@@ -11,6 +11,7 @@ public class ServiceTests : MenuScene
 	{
 		FacebookAndroid.logout();
 		FacebookAndroid.friends.Clear();
+		FacebookAndroid.refuseLogin = FacebookAndroid.refusePublish = false;
 		Engine.RegisterScene(Constants.LEVEL_EMPTY, () => { });
 	}
 
@@ -157,6 +158,16 @@ public class ServiceTests : MenuScene
 		fm.SendMessage(FacebookMessaging.MessageTarget.user, new Hashtable(), requester.transform, new FacebookMessaging.SendMessageOptions { doLoginIfNeeded = false });
 		Run(0.3f);
 		Assert.Equal(new[] { true, true, false, false }, requester.outcomes);
+
+		FacebookAndroid.refusePublish = true;
+		fm.SendMessage(1, requester.transform);
+		Run(0.3f);
+		Assert.False(FacebookAndroid.isSessionValid());
+		FacebookAndroid.refuseLogin = true;
+		fm.SendMessage(1, requester.transform);
+		Run(0.3f);
+		Assert.Equal(new[] { true, true, false, false, false, false }, requester.outcomes);
+		Assert.False(Logged("message=I play White"));
 	}
 
 	static KeyValuePair<string, string> Friend(string id) { return new KeyValuePair<string, string>(id, "Friend " + id); }

@@ -48,6 +48,8 @@ public class StageObjectTests : StageTest
 		float x = spider.position.x;
 		Run(0.3f);
 		Assert.True(x - spider.position.x > 0.6f);
+		PutHero(-3);
+		Run(1.5f);
 
 		Sprite sprite = spider.GetComponent<EnemigoArania>().sprite;
 		for (int hit = 0; hit < 3; hit++)
