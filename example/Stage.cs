@@ -276,16 +276,7 @@ public static class Stage
 		Spider(root, 14);
 
 		// A lever that opens the door ahead.
-		GameObject door = Child(root, "Puerta", 22, 1.5f);
-		Box(door, 0.5f, 3, false, Constants.LayerSolidPlatforms);
-		Anim(door, "puerta-desaparece", 0.5f, null);
-		Puerta puerta = door.AddComponent<Puerta>();
-		GameObject lever = Child(root, "Switch", 20, 0.5f);
-		Box(lever, 0.5f, 1, true, Constants.LayerSwitches);
-		Switch sw = lever.AddComponent<Switch>();
-		sw.sprite = SpriteChild(lever, "Sprite", "palanca-activar", 0.3f, "OnEndAnim", "palanca-desactivar", 0.3f, "OnEndAnim");
-		sw.puertas = new[] { puerta };
-		puerta.extraColliders = new Transform[0];
+		Lever(root, "Switch", 20, Door(root, "Puerta", 22));
 
 		// The end star.
 		GameObject star = Child(root, "EndStar", 26, 0.75f);
@@ -293,6 +284,28 @@ public static class Stage
 		EndStar es = star.AddComponent<EndStar>();
 		es.sprite = SpriteChild(star, "Sprite", "estrella-final-idle", 1f, null, "estrella-final-dissapear", 0.5f, "OnEndAnim");
 		return root;
+	}
+
+	/// <summary>A closed door three units high standing on the ground at x.</summary>
+	public static Puerta Door(GameObject parent, string name, float x)
+	{
+		GameObject door = Child(parent, name, x, 1.5f);
+		Box(door, 0.5f, 3, false, Constants.LayerSolidPlatforms);
+		Anim(door, "puerta-desaparece", 0.5f, null);
+		Puerta puerta = door.AddComponent<Puerta>();
+		puerta.extraColliders = new Transform[0];
+		return puerta;
+	}
+
+	/// <summary>A lever at x that opens its doors when hit.</summary>
+	public static Switch Lever(GameObject parent, string name, float x, params Puerta[] doors)
+	{
+		GameObject lever = Child(parent, name, x, 0.5f);
+		Box(lever, 0.5f, 1, true, Constants.LayerSwitches);
+		Switch sw = lever.AddComponent<Switch>();
+		sw.sprite = SpriteChild(lever, "Sprite", "palanca-activar", 0.3f, "OnEndAnim", "palanca-desactivar", 0.3f, "OnEndAnim");
+		sw.puertas = doors;
+		return sw;
 	}
 
 	public static AttackArea AttackArea(GameObject owner, string name, float x)

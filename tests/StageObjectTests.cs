@@ -199,16 +199,10 @@ public class StageObjectTests : StageTest
 		Run(0.5f);
 		Assert.True(door.collider.enabled);
 
-		GameObject door2 = Stage.Child(null, "Puerta2", 30, 1);
-		Stage.Box(door2, 0.5f, 2);
-		Stage.Anim(door2, "puerta-desaparece", 0.5f, null);
-		Puerta p2 = door2.AddComponent<Puerta>();
+		Puerta p2 = Stage.Door(null, "Puerta2", 30);
 		p2.initialState = Puerta.InitialState.opened;
-		p2.extraColliders = new Transform[0];
-		GameObject closer = Stage.Child(null, "Closer", 29, 0.5f);
-		Switch s2 = closer.AddComponent<Switch>();
-		s2.sprite = Stage.SpriteChild(closer, "Sprite", "palanca-activar", 0.3f, "OnEndAnim", "palanca-desactivar", 0.3f, "OnEndAnim");
-		s2.puertas = new[] { p2 };
+		GameObject door2 = p2.gameObject;
+		Switch s2 = Stage.Lever(null, "Closer", 29, p2);
 		s2.action = Switch.Action.closeDoors;
 		Run(0.1f);
 		Assert.False(door2.collider.enabled);

@@ -9,10 +9,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public string functionName;
-		public Object objectReferenceParameter;
-		public int intParameter;
-		public float floatParameter;
-		public string stringParameter;
 	}
 
 	public sealed class AnimationClip : Object
@@ -78,22 +74,13 @@ namespace UnityEngine
 				s.time = to;
 				foreach (AnimationEvent e in s.clip.events.ToList())
 					if (from < e.time && e.time <= to || to <= e.time && e.time < from)
-						gameObject.SendMessage(e.functionName, Parameter(e), SendMessageOptions.DontRequireReceiver);
+						gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
 				if (ended && s.playing)
 				{
 					s.playing = false;
 					if (s.speed > 0) s.time = 0;
 				}
 			}
-		}
-
-		static object Parameter(AnimationEvent e)
-		{
-			if (e.objectReferenceParameter) return e.objectReferenceParameter;
-			if (!string.IsNullOrEmpty(e.stringParameter)) return e.stringParameter;
-			if (e.floatParameter != 0) return e.floatParameter;
-			if (e.intParameter != 0) return e.intParameter;
-			return null;
 		}
 	}
 }
