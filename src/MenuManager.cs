@@ -469,7 +469,7 @@ public class MenuManager : MonoBehaviour
 				{
 					facebookCantInitiate = false;
 
-					if (facebookManager.Logout (this.transform))
+					if (!facebookManager.Logout (this.transform))
 					{
 						facebookCantInitiate = true;
 					}

@@ -68,7 +68,7 @@ public class Sprite : MonoBehaviour {
 			// Pixel sizes become world units; a 32 by 16 frame is scaled to 32 and 16 times
 			// PIXEL_SIZE.
 			transform.localScale = new Vector3(width * Constants.PIXEL_SIZE, height * Constants.PIXEL_SIZE, 1);
-			transform.localPosition = new Vector3(offsetX * Constants.PIXEL_SIZE, offsetY * Constants.PIXEL_SIZE, dontAdjustZ ? 0 : offsetZ * Constants.ZOFFSET_UNIT_SIZE);
+			transform.localPosition = new Vector3((facing == Enums.Facing.LEFT ? -1 : 1) * offsetX * Constants.PIXEL_SIZE, offsetY * Constants.PIXEL_SIZE, dontAdjustZ ? 0 : offsetZ * Constants.ZOFFSET_UNIT_SIZE);
 		}
 		// End-of-animation is reported from Update instead of from OnEndAnim, and goes up the
 		// hierarchy to parents such as Switch.

@@ -18,13 +18,16 @@ public class PlayTests : StageTest
 	[Fact]
 	public void TheHeroRunsTurnsJumpsAndFallsOffEdges()
 	{
+		foreach (FramesObject.Frame f in Find("FramesObject").GetComponent<FramesObject>().frames) f.offsetX = 5;
 		Hold(KeyCode.LeftArrow, 0.5f);
 		float slow = X;
 		Assert.True(slow < 0);
 		Assert.True(hero.attackArea.transform.localPosition.x < 0);
 		Assert.Equal(-1, hero.sprite.renderer.material.GetTextureScale("_MainTex").x);
+		Assert.Equal(-0.04f, hero.sprite.transform.localPosition.x, 3);
 		Hold(KeyCode.RightArrow, 1);
 		Assert.True(hero.attackArea.transform.localPosition.x > 0);
+		Assert.Equal(0.04f, hero.sprite.transform.localPosition.x, 3);
 		float x = X;
 		Hold(KeyCode.RightArrow, 1);
 		Assert.True(X - x > 1 && X - x <= hero.runSpeedMax);

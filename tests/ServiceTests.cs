@@ -87,12 +87,25 @@ public class ServiceTests : MenuScene
 		Assert.True(FacebookAndroid.isSessionValid());
 		Assert.Contains("publish_stream", FacebookAndroid.getSessionPermissions());
 		Assert.True(Logged("OnFacebookDone"));
+
+		// A share manager busy with 200 posts refuses the logout, and the menu goes back at once.
+		for (int i = 0; i < 200; i++) FacebookAndroid.friends.Add(Friend("f" + i));
+		GameObject.Find(Constants.FacebookManagerName).GetComponent<FacebookMessaging>().SendMessage(2, new GameObject("Requester").AddComponent<Requester>().transform);
+		Press("FacebookButton");
+		Run(1);
+		Click("Yes");
+		Run(1);
+		Assert.True(FacebookAndroid.isSessionValid());
+		Assert.Equal(1, Count("Facebook cant initiate"));
+		Run(4);
 		Press("FacebookButton");
 		Run(1);
 		Assert.Equal("fblogout-en", GameObject.Find("ConfirmPopup").renderer.material.mainTexture.name);
 		Click("Yes");
 		Run(1);
 		Assert.False(FacebookAndroid.isSessionValid());
+		Assert.Equal(1, Count("Facebook cant initiate"));
+		Assert.Equal(2, Count("Facebook action: Facebook done"));
 		Click("HowTo");
 		Run(1);
 		Assert.True(Logged("Menu howtoplay start"));
