@@ -211,6 +211,7 @@ public class ServiceTests : MenuScene
 		Assert.True(Logged("Localytics event buyAppPressed"));
 		Assert.True(Logged("Application.OpenURL " + Constants.buyUrl));
 		Assert.False(buy.active);
+		Assert.False(Logged("has no receiver"));
 	}
 
 	RateApp Rate()
@@ -277,6 +278,12 @@ public class ServiceTests : MenuScene
 			Assert.True(GameObject.Find("MoscaLiteMain"));
 			Click("Continue");
 			Assert.True(GameObject.Find("PantallaBuy"));
+			Click("Buy");
+			Assert.Null(GameObject.Find("PantallaBuy"));
+			Click("Continue");
+			GameObject.Find("PantallaBuy").GetComponent<PantallaBuyLite>().OnBotonLitePressed(BotonLite.Id.close);
+			Assert.Null(GameObject.Find("PantallaBuy"));
+			Assert.False(Logged("has no receiver"));
 
 			Engine.Reset();
 			RegisterMusic();
