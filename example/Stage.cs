@@ -164,7 +164,7 @@ public static class Stage
 		white.attackArea = AttackArea(hero, "AttackArea", 0.6f);
 		white.attackArea2 = AttackArea(hero, "AttackArea2", -0.6f);
 		white.attackArea2.collider.enabled = false;
-		white.markerShoot = Child(hero, "MarkerShoot", 0.5f, 0.1f).transform;
+		white.markerShoot = Child(hero, "MarkerShoot", 1.1f, 0.1f).transform;
 		white.groundRaycastFront = Child(hero, "GroundFront", 0.2f, -0.45f).transform;
 		white.groundRaycastBack = Child(hero, "GroundBack", -0.2f, -0.45f).transform;
 		white.jumpAnimation = new White.JumpAnimation { jumpFPS = 10, jumpFrameset = -1 };
@@ -344,8 +344,8 @@ public static class Stage
 	{
 		GameObject sparks = new GameObject("Sparks");
 		sparks.AddComponent<Renderer>();
-		Anim(sparks, "sparks", 0.2f, "OnEndAnim");
-		sparks.AddComponent<Sprite>();
+		Anim(sparks, "sparks", 0.2f, "OnEndAnim").clip = sparks.animation["sparks"].clip;
+		sparks.AddComponent<Sprite>().dontAdjust = true;
 		sparks.AddComponent<SparksFX>();
 		Engine.MarkPrefab(sparks);
 		GameObject shot = new GameObject("Disparo");

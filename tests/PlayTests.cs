@@ -116,15 +116,23 @@ public class PlayTests : StageTest
 	public void WithFireEachAttackShootsAShotThatHitsAndSparks()
 	{
 		hero.OnPower(Enums.Power.Fire);
-		PutHero(10.5f);
+		Box crate = Crate(43);
+		crate.GetComponent<CharacterController>().height = 1;
+		crate.transform.position = new Vector3(43, 0.5f, 0);
+		PutHero(40);
 		Run(0.1f);
 		Press(KeyCode.S);
 		GameObject shot = GameObject.Find("Disparo(Clone)");
 		Assert.NotNull(shot);
 		Assert.Equal(Enums.Facing.RIGHT, shot.GetComponent<Disparo>().facing);
-		Run(0.5f);
-		Assert.True(GameObject.Find("Sparks(Clone)"));
+		Run(0.3f);
+		Assert.False(shot);
+		Assert.True(Logged("Attack hit received"));
+		GameObject sparks = GameObject.Find("Sparks(Clone)");
+		Assert.Equal(43 - 0.35f, sparks.transform.position.x, 2);
 		Assert.True(Logged("AudioSource.Play sound17"));
+		Run(0.3f);
+		Assert.False(sparks);
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 // A plain stand-in for the engine's Animation: named states added by the host, each advancing by
-// deltaTime x speed, sending its events as it passes them and stopping at its end (shared/ENGINE.md).
+// deltaTime x speed, sending its events as it passes them and stopping at its end; the default clip
+// plays by itself when the object starts (shared/ENGINE.md).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -31,6 +32,17 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		[EngineState] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		[EngineState] bool started;
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+
+		/// <summary>Plays the default clip, once, when the object first starts.</summary>
+		internal void AutoPlay()
+		{
+			if (started) return;
+			started = true;
+			if (playAutomatically && clip) Play(clip.name);
+		}
 
 		internal void CopyStates(Animation from)
 		{

@@ -62,6 +62,11 @@ namespace UnityEngine
 				.Where(b => !b.destroyed && b.enabled && b.gameObject.live);
 		}
 
+		static List<Animation> Animations()
+		{
+			return objects.ToList().Where(o => o.live).SelectMany(o => o.components.OfType<Animation>()).ToList();
+		}
+
 		static void Call(MonoBehaviour b, string method)
 		{
 			if (b.destroyed || !b.gameObject.live) return;
@@ -91,6 +96,7 @@ namespace UnityEngine
 				if (hit && mousePressed) hit.gameObject.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
 				if (hit && mouseReleased) hit.gameObject.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
 			}
+			foreach (Animation a in Animations()) a.AutoPlay();
 			foreach (MonoBehaviour b in Behaviours().Where(b => !b.started).ToList()) { b.started = true; Call(b, "Start"); }
 			foreach (MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) Call(b, "FixedUpdate");
 			Physics.SendTriggers();
@@ -102,8 +108,7 @@ namespace UnityEngine
 					c.MoveNext();
 					if (c.done) b.coroutines.Remove(c);
 				}
-			foreach (Animation a in objects.ToList().Where(o => o.live).SelectMany(o => o.components.OfType<Animation>()).ToList())
-				a.Advance(Time.deltaTime);
+			foreach (Animation a in Animations()) a.Advance(Time.deltaTime);
 			GUI.drawn.Clear();
 			foreach (MonoBehaviour b in Behaviours().Where(b => b.started).ToList()) Call(b, "OnGUI");
 			foreach (GameObject o in objects.Where(o => o.inScene && !o.activeInHierarchy))
