@@ -229,8 +229,11 @@ public static class Stage
 		lm.mensajeWelcome = Message(lmGo, "MensajeWelcome", "welcome").transform;
 		lm.mensajeCongratulations = Message(lmGo, "MensajeCongratulations", "congratulations").transform;
 
-		// Camera, with the limits it keeps the view inside.
-		GameObject cam = Camera("Main Camera", root);
+		// The fixed camera the HUD and menus are seen through, and the camera that follows the hero,
+		// with the limits it keeps the view inside.
+		Camera("HUD Camera", root);
+		GameObject cam = Child(root, "Main Camera", 0, 0, -10);
+		cam.AddComponent<Camera>();
 		MainCamera mcam = cam.AddComponent<MainCamera>();
 		mcam.target = white;
 		mcam.moveCamera = moveCam.GetComponent<MoveCamera>();

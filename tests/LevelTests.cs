@@ -18,10 +18,16 @@ public abstract class StageTest : GameTest
 
 	protected static GameObject Find(string name) { return GameObject.Find(name); }
 
-	/// <summary>Presses the mouse on the object as a player would, through the main camera.</summary>
+	/// <summary>Where the player sees the object: through the fixed camera of the HUD and menus.</summary>
+	protected static Vector3 OnScreen(string name)
+	{
+		return Find("HUD Camera").camera.WorldToScreenPoint(Find(name).transform.position);
+	}
+
+	/// <summary>Presses the mouse on the object as a player would.</summary>
 	protected static void Click(string name)
 	{
-		Engine.mousePosition = Camera.main.WorldToScreenPoint(Find(name).transform.position);
+		Engine.mousePosition = OnScreen(name);
 		Engine.mousePressed = true;
 		Engine.Step(0.02f);
 		Engine.mouseReleased = true;

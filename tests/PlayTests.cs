@@ -189,21 +189,21 @@ public class PlayTests : StageTest
 	[Fact]
 	public void TheCameraFollowsPansAndStaysInsideTheStage()
 	{
-		Transform cam = Camera.main.transform;
+		Transform cam = Find("Main Camera").transform;
 		GameObject plane = MenuScene.Plain(null, "Plane");
-		Camera.main.GetComponent<MainCamera>().scrollPlanes = new[] { new MainCamera.ScrollPlane { transform = plane.transform, factorX = 0.1f } };
+		cam.GetComponent<MainCamera>().scrollPlanes = new[] { new MainCamera.ScrollPlane { transform = plane.transform, factorX = 0.1f } };
 		Hold(KeyCode.RightArrow, 2);
 		Run(1);
 		Assert.Equal(X + 2, cam.position.x, 1);
 		Assert.Equal(0.1f * cam.position.x, plane.renderer.material.GetTextureOffset("_MainTex").x, 3);
 
-		Camera.main.GetComponent<MainCamera>().disableLimits = false;
+		cam.GetComponent<MainCamera>().disableLimits = false;
 		PutHero(-4);
 		Run(1);
-		float left = Camera.main.ScreenToWorldPoint(new Vector3(0, 0, 0)).x;
+		float left = cam.camera.ScreenToWorldPoint(new Vector3(0, 0, 0)).x;
 		Assert.Equal(-5, left, 1);
 
-		Vector3 start = Camera.main.WorldToScreenPoint(Find("MoveCamera").transform.position);
+		Vector3 start = OnScreen("MoveCamera");
 		Engine.touches.Add(new Touch { fingerId = 1, position = start, phase = TouchPhase.Began });
 		Engine.Step(0.02f);
 		Engine.touches[0] = new Touch { fingerId = 1, position = start + new Vector3(0, -300, 0), phase = TouchPhase.Moved };
@@ -238,13 +238,17 @@ public class PlayTests : StageTest
 	[Fact]
 	public void TouchControlsDriveTheHero()
 	{
-		Vector3 stick = Camera.main.WorldToScreenPoint(Find("Joystick").transform.position);
+		PutHero(28);
+		Hold(KeyCode.RightArrow, 5);
+		Assert.True(X > 38 && Find("Main Camera").transform.position.x > 38);
+		float x = X;
+		Vector3 stick = OnScreen("Joystick");
 		Engine.touches.Add(new Touch { fingerId = 3, position = stick, phase = TouchPhase.Began });
 		Engine.Step(0.02f);
 		Engine.touches[0] = new Touch { fingerId = 3, position = stick - new Vector3(200, 0, 0), phase = TouchPhase.Moved };
 		Run(1);
 		Assert.Equal(-1, hero.joystick.inputValue.x, 2);
-		Assert.True(X < -0.3f);
+		Assert.True(X < x - 0.3f);
 		Engine.touches.Clear();
 		Engine.Step(0.02f);
 		Assert.Equal(0, hero.joystick.inputValue.x);
@@ -260,6 +264,8 @@ public class PlayTests : StageTest
 		Click("JumpButton");
 		Run(0.2f);
 		Assert.True(Y > 1);
+		Click("PauseButton");
+		Assert.Equal(0, Time.timeScale);
 	}
 
 	[Fact]
