@@ -74,7 +74,7 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				if (!Physics.Overlap(me, b, axis)) continue;
 				float face = d > 0 ? Get(b.min, axis) - lead : Get(b.max, axis) - lead;
-				if (d > 0 ? face < -eps || face >= reach : face > eps || face <= reach) continue;
+				if (d > 0 ? face < -eps || face > reach : face > eps || face < reach) continue;
 				reach = d > 0 ? Math.Max(0, face) : Math.Min(0, face);
 				stop = c;
 			}
