@@ -282,20 +282,26 @@ public class StageObjectTests : StageTest
 		Run(2);
 		Assert.True(go.transform.position.x < 43);
 
-		// A lift waiting for the hero, who drops onto it; frames of 1/32 s end a step exactly on it.
-		GameObject lift = Stage.Child(null, "Lift", 30, 2);
-		Stage.Box(lift, 3, 1, false, Constants.LayerMovingPlatforms);
-		Stage.Box(Stage.Child(lift, "Top", 0, 0.6f), 3, 0.2f, true).gameObject.AddComponent<ReportTrigger>();
-		PlataformaMovil up = lift.AddComponent<PlataformaMovil>();
-		up.type = PlataformaMovil.PlatformType.vertical;
-		up.point1 = Stage.Child(null, "L1", 30, 2).transform;
-		up.point2 = Stage.Child(null, "L2", 30, 6).transform;
-		up.waitForTouch = true;
-		Engine.Step(1 / 32f);
-		PutHero(30, 3.125f);
-		Run(1.5f, 1 / 32f);
-		Assert.True(lift.transform.position.y > 3);
-		Assert.Equal(lift.transform.position.y + 1, hero.transform.position.y, 0.05);
+		// Lifts waiting for the hero, who drops onto each: from 3.61 a step ends on the top within
+		// rounding; from 3.5 it ends just above, and the lift then rises into his feet.
+		float[] drops = { 3.61f, 3.5f };
+		for (int i = 0; i < drops.Length; i++)
+		{
+			float at = 30 + 4 * i;
+			GameObject lift = Stage.Child(null, "Lift", at, 0.8f);
+			Stage.Box(lift, 2, 0.3f, false, Constants.LayerMovingPlatforms);
+			Stage.Box(Stage.Child(lift, "Top", 0, 0.25f), 2, 0.2f, true).gameObject.AddComponent<ReportTrigger>();
+			PlataformaMovil up = lift.AddComponent<PlataformaMovil>();
+			up.type = PlataformaMovil.PlatformType.vertical;
+			up.point1 = Stage.Child(null, "L1", at, 0.8f).transform;
+			up.point2 = Stage.Child(null, "L2", at, 5).transform;
+			up.waitForTouch = true;
+			Engine.Step(0.02f);
+			PutHero(at + 0.5f, drops[i]);
+			Run(2);
+			Assert.True(lift.transform.position.y > 2);
+			Assert.Equal(lift.transform.position.y + 0.65f, hero.transform.position.y, 0.05);
+		}
 
 		GameObject path = Stage.Child(null, "Path", 50, 3);
 		FollowPath fp = path.AddComponent<FollowPath>();

@@ -64,7 +64,7 @@ namespace UnityEngine
 		void MoveAxis(int axis, float d)
 		{
 			if (d == 0) return;
-			const float eps = 1e-4f;
+			const float eps = 1e-4f, skin = 0.08f;
 			Bounds me = bounds;
 			float reach = d, lead = d > 0 ? Get(me.max, axis) : Get(me.min, axis);
 			Collider stop = null;
@@ -74,7 +74,7 @@ namespace UnityEngine
 				Bounds b = c.bounds;
 				if (!Physics.Overlap(me, b, axis)) continue;
 				float face = d > 0 ? Get(b.min, axis) - lead : Get(b.max, axis) - lead;
-				if (d > 0 ? face < -eps || face > reach : face > eps || face < reach) continue;
+				if (d > 0 ? face < -skin || face > reach + eps : face > skin || face < reach - eps) continue;
 				reach = d > 0 ? Math.Max(0, face) : Math.Min(0, face);
 				stop = c;
 			}
