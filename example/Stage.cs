@@ -12,9 +12,14 @@ public static class Stage
 	public const string Prefab = "levels/prefabs/nivel-01-01";
 	public const string SoundPrefab = "audio/prefabs/nivel-01";
 
+	/// <summary>Layers of the hero's attack areas and shots and of the enemies' attack and detect
+	/// areas, which the project's collision matrix sets apart.</summary>
+	public const int LayerHeroAttacks = 20, LayerEnemyAreas = 21;
+
 	/// <summary>Registers the stage scene, its prefab and sounds, and the empty routing scene.</summary>
 	public static void Register()
 	{
+		Physics.IgnoreLayerCollision(LayerHeroAttacks, LayerEnemyAreas);
 		Engine.RegisterAsset(SoundPrefab, SoundManagerPrefab());
 		Engine.RegisterAsset(Prefab, LevelPrefab());
 		Engine.RegisterScene(Scene, () =>
@@ -314,7 +319,7 @@ public static class Stage
 	public static AttackArea AttackArea(GameObject owner, string name, float x)
 	{
 		GameObject go = Child(owner, name, x, 0);
-		Box(go, 0.6f, 0.8f, true);
+		Box(go, 0.6f, 0.8f, true, LayerHeroAttacks);
 		go.AddComponent<Rigidbody>();
 		return go.AddComponent<AttackArea>();
 	}
@@ -334,10 +339,10 @@ public static class Stage
 		spider.sprite = SpriteChild(go, "Sprite", "enemigo-arania-caminar", 1f, null, "enemigo-arania-stand", 1f, null,
 			"enemigo-arania-atontado", 0.4f, "OnEndAnim", "enemigo-arania-morir", 0.4f, "OnEndAnim");
 		GameObject area = Child(go, "AttackArea", 0, 0);
-		Box(area, 1.2f, 0.6f, true);
+		Box(area, 1.2f, 0.6f, true, LayerEnemyAreas);
 		spider.attackArea = area.AddComponent<AttackArea>();
 		GameObject detect = Child(go, "DetectArea", 0, 0);
-		Box(detect, 5, 2, true);
+		Box(detect, 5, 2, true, LayerEnemyAreas);
 		detect.AddComponent<DetectArea>();
 		spider.forgetTime = 1;
 		return spider;
@@ -352,7 +357,7 @@ public static class Stage
 		sparks.AddComponent<SparksFX>();
 		Engine.MarkPrefab(sparks);
 		GameObject shot = new GameObject("Disparo");
-		Box(shot, 0.3f, 0.3f, true);
+		Box(shot, 0.3f, 0.3f, true, LayerHeroAttacks);
 		shot.AddComponent<Rigidbody>();
 		Disparo d = shot.AddComponent<Disparo>();
 		d.speed = 8;

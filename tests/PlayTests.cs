@@ -136,6 +136,35 @@ public class PlayTests : StageTest
 	}
 
 	[Fact]
+	public void TheSwordAndShotsHitTheSpiderOnlyWhereTheyTouchIt()
+	{
+		Transform spider = Find("Arania").transform;
+		Animation anim = spider.GetComponent<EnemigoArania>().sprite.animation;
+		PutHero(spider.position.x - 3.2f);
+		Press(KeyCode.S);
+		Run(0.2f);
+		Assert.False(anim.IsPlaying("enemigo-arania-atontado"));
+		Run(1);
+		PutHero(spider.position.x - 1.2f);
+		Press(KeyCode.S);
+		Run(0.2f);
+		Assert.True(anim.IsPlaying("enemigo-arania-atontado"));
+
+		// A shot from 5 units, once the spider walks past the items.
+		PutHero(0);
+		while (spider.position.x < 14.6f) Engine.Step(0.02f);
+		hero.OnPower(Enums.Power.Fire);
+		PutHero(spider.position.x - 5);
+		Press(KeyCode.S);
+		Run(0.2f);
+		Assert.True(GameObject.Find("Disparo(Clone)"));
+		Assert.False(anim.IsPlaying("enemigo-arania-atontado"));
+		Run(0.3f);
+		Assert.True(anim.IsPlaying("enemigo-arania-atontado"));
+		Assert.Equal(spider.position.x - 0.35f, GameObject.Find("Sparks(Clone)").transform.position.x, 0.1);
+	}
+
+	[Fact]
 	public void EnemyHitsKnockBackBlinkAndTheLastOneKills()
 	{
 		EnemigoArania spider = Find("Arania").GetComponent<EnemigoArania>();

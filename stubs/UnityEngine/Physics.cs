@@ -159,6 +159,14 @@ namespace UnityEngine
 		}
 
 		static readonly HashSet<Tuple<Collider, Collider>> touching = new HashSet<Tuple<Collider, Collider>>();
+		static readonly HashSet<Tuple<int, int>> ignored = new HashSet<Tuple<int, int>>();
+
+		/// <summary>Sets two layers apart, or joins them again: the engine's collision matrix.</summary>
+		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+		{
+			foreach (var pair in new[] { Tuple.Create(layer1, layer2), Tuple.Create(layer2, layer1) })
+				if (ignore) ignored.Add(pair); else ignored.Remove(pair);
+		}
 
 		static bool Moves(Collider c)
 		{
@@ -182,7 +190,8 @@ namespace UnityEngine
 				for (int j = i + 1; j < live.Count; j++)
 				{
 					Collider a = live[i], b = live[j];
-					if (!a.isTrigger && !b.isTrigger || !Moves(a) && !Moves(b) || Related(a.transform, b.transform)) continue;
+					if (!a.isTrigger && !b.isTrigger || !Moves(a) && !Moves(b) || Related(a.transform, b.transform)
+						|| ignored.Contains(Tuple.Create(a.gameObject.layer, b.gameObject.layer))) continue;
 					if (Overlap(a.bounds, b.bounds, -1)) now.Add(Tuple.Create(a, b));
 				}
 			foreach (var p in now)
@@ -204,6 +213,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Reset() { touching.Clear(); }
+		internal static void Reset() { touching.Clear(); ignored.Clear(); }
 	}
 }
