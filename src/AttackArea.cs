@@ -42,7 +42,7 @@ public class AttackArea : MonoBehaviour
             if (facing == Enums.Facing.RIGHT)
                 position -= new Vector3(0.35f, -0.2f, 0);
             else
-                position += new Vector3(0.35f, -0.2f, 0);
+                position += new Vector3(0.35f, 0.2f, 0);
             
             // z of -1 draws the sparks in front of the sprites.
             position.z = -1;

@@ -102,6 +102,7 @@ public class DownloadManager : MonoBehaviour {
 
 		if (!Flags.usesAssetBundles) {
 			Application.LoadLevel(Constants.LEVEL_MAINMENU);
+			return;
 		}
 
 		state = State.initial;
@@ -377,9 +378,13 @@ public class DownloadManager : MonoBehaviour {
 			}
 
 			// Any previously loaded copy of a requested bundle is unloaded first, because the same
-			// bundle cannot be loaded twice at once. Unload(true) also destroys objects that were
-			// instantiated from it.
+			// bundle cannot be loaded twice at once; that includes the bundles a failed batch had
+			// loaded. Unload(true) also destroys objects that were instantiated from it.
 			if (nextState == State.loadAssetBundle) {
+				if (assetBundle != null) assetBundle.Unload(true);
+				if (assetBundle2 != null) assetBundle2.Unload(true);
+				if (assetBundle3 != null) assetBundle3.Unload(true);
+				if (assetBundle4 != null) assetBundle4.Unload(true);
 				assetBundle = null;
 				assetBundle2 = null;
 				assetBundle3 = null;

@@ -118,7 +118,7 @@ public class EnemigoDisparador : MonoBehaviour {
 
 		if(state == State.move || state == State.stand) {
 
-			if(playerDetected) {
+			if(playerDetected && !hitted) {
 
 				nextState = State.fire;
 				
@@ -281,10 +281,9 @@ public class EnemigoDisparador : MonoBehaviour {
 
 		if(state != nextState || repeat == true) {
 			
-			if(state == State.stand) {
+			if(state == State.stand && nextState == State.move) {
 
-				// Leaving stand always turns around, so the next walk goes back toward the other
-				// limit.
+				// Leaving stand for a walk turns around, so it goes back toward the other limit.
 				nextFacing = facing == Enums.Facing.RIGHT ? Enums.Facing.LEFT : Enums.Facing.RIGHT;
 
 			}

@@ -146,7 +146,7 @@ public class Epilogue : MonoBehaviour {
 		
 		// Together with the wait above, the caption phase always lasts 10 seconds: 2 plus 8 with
 		// the default 4.
-		yield return new WaitForSeconds(10f - lineReadTime);
+		yield return new WaitForSeconds(10f - lineReadTime / 2);
 
 		fader.animation.Play("epilogue-fade-thunder");
 

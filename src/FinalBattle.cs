@@ -91,9 +91,10 @@ public class FinalBattle : MonoBehaviour
 					// stays patrol.
 					reenterState = true;
 					
-					bossDone = false;
 					patrolsLeft--;
 				}
+				
+				bossDone = false;
 			}
 		} else if (state == State.melee)
 		{

@@ -161,13 +161,13 @@ public class MainCamera : MonoBehaviour
 				_useBottom = c.bottom;
 			}
 			if (bottomLeft.x < (_useLeft ? _limits.xMin : limits.xMin))
-				fix += new Vector3 ((_useLeft ? _limits.xMin : limits.xMin) - bottomLeft.x, 0, nearClip);
+				fix += new Vector3 ((_useLeft ? _limits.xMin : limits.xMin) - bottomLeft.x, 0, 0);
 			if (upperRight.x > (_useRight ? _limits.xMax : limits.xMax))
-				fix += new Vector3 ((_useRight ? _limits.xMax : limits.xMax) - upperRight.x, 0, nearClip);
+				fix += new Vector3 ((_useRight ? _limits.xMax : limits.xMax) - upperRight.x, 0, 0);
 			if (bottomLeft.y < (_useBottom ? _limits.yMin : limits.yMin))
-				fix += new Vector3 (0, (_useBottom ? _limits.yMin : limits.yMin) - bottomLeft.y, nearClip);
+				fix += new Vector3 (0, (_useBottom ? _limits.yMin : limits.yMin) - bottomLeft.y, 0);
 			if (upperRight.y > (_useTop ? _limits.yMax : limits.yMax))
-				fix += new Vector3 (0, (_useTop ? _limits.yMax : limits.yMax) - upperRight.y, nearClip);
+				fix += new Vector3 (0, (_useTop ? _limits.yMax : limits.yMax) - upperRight.y, 0);
 			transform.position += fix;
 		}
 

@@ -101,6 +101,8 @@ public class MenuPause : MonoBehaviour {
 	public void OnMenuStart()
 	{
 		confirm.gameObject.SetActiveRecursively(false);
+		// A menu left from the confirm dialog starts again from the pause menu.
+		nextState = State.pauseMenu;
 		
 		// activar fader
 		Transform fader = transform.Find("Fader");

@@ -40,7 +40,7 @@ public class MoveCamera : MonoBehaviour
 				LayerMask mask = (LayerMask)(1 << Constants.LayerMoveCamera);
 				// Only a touch that begins on this object's collider starts a pan; the last
 				// matching finger in a frame wins.
-				if (t.phase == TouchPhase.Began && Physics.Raycast (rayOrigin, Vector3.forward, out hit) && hit.transform == transform) {
+				if (t.phase == TouchPhase.Began && Physics.Raycast (rayOrigin, Vector3.forward, out hit, Mathf.Infinity, mask) && hit.transform == transform) {
 					touchId = t.fingerId;
 					nextState = State.movingTouch;
 					touchOrigin = t.position;

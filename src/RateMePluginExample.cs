@@ -10,12 +10,17 @@ public class RateMePluginExample : MonoBehaviour
 	{
 		// Hook up to the RateMe button listener events
 		RateMeListener.OnRateClickedEvent += OnRateClicked;
-		// The handlers are added in Start and never removed, so a destroyed instance stays
-		// subscribed to the static events.
 		RateMeListener.OnRemindMeClickedEvent += OnRemindMeClicked;
 		RateMeListener.OnCancelClickedEvent += OnCancelClicked;
 		// Set the remind me time to 30 seconds
 		RateMe.setRemindMeDelay(new TimeSpan(0, 0, 30));
+	}
+
+	void OnDestroy ()
+	{
+		RateMeListener.OnRateClickedEvent -= OnRateClicked;
+		RateMeListener.OnRemindMeClickedEvent -= OnRemindMeClicked;
+		RateMeListener.OnCancelClickedEvent -= OnCancelClicked;
 	}
 
 	void OnGUI ()

@@ -1036,9 +1036,9 @@ public class White : MonoBehaviour
 		Vector3 normal = hit.normal;
 		// Ground steeper than slideLimitAngle, met while not rising, makes the hero slide
 		// downhill. Rotating the normal by 90 degrees toward its downhill side gives the slope
-		// direction. Example: at 60 degrees the limit is cos 60 = 0.5 on |normal.x|.
+		// direction. Example: at 60 degrees the limit is sin 60 = 0.87 on |normal.x|.
 		if(isGround && normal.y > 0 && speedY <= 0 &&
-			Mathf.Abs(normal.x) > Mathf.Cos(Mathf.Deg2Rad * slideLimitAngle)) {
+			Mathf.Abs(normal.x) > Mathf.Sin(Mathf.Deg2Rad * slideLimitAngle)) {
 			Quaternion q = Quaternion.AngleAxis(normal.x <= 0 ? 90 : -90, new Vector3(0, 0, 1));
 			slideSpeedVector = q * normal * slideSpeed;
 			slideSpeedVector = new Vector3(slideSpeedVector.x, slideSpeedVector.y, 0);

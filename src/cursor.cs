@@ -141,7 +141,7 @@ public class Cursor : MonoBehaviour {
 			int x = textureOffsetX;
 			int y = textureOffsetY;
 			int width = (int)Mathf.Abs(point5.x - point.x);
-			int height = (int)Mathf.Abs(point5.y - point.y);
+			int height = (int)Mathf.Abs(point5.y - point2.y);
 			GUI.DrawTexture(new Rect(point2.x + x, point2.y + y, width, height), texture);
 		}
 	}

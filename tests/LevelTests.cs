@@ -109,6 +109,14 @@ public class LevelTests : StageTest
 		Click("Exit");
 		Engine.Step(0.02f);
 		Assert.True(Find("Confirm").active);
+		Press(KeyCode.Escape);
+		Engine.Step(0.02f);
+		Assert.Equal(1, Time.timeScale);
+		Click("PauseButton");
+		Engine.Step(0.02f);
+		Click("Exit");
+		Engine.Step(0.02f);
+		Assert.True(Find("Confirm").active);
 		Click("No");
 		Engine.Step(0.02f);
 		Assert.Null(Find("Confirm"));

@@ -526,13 +526,15 @@ public class MenuTests : MenuScene
 		cursor.alphaSpeed = 10;
 		cursor.asGuiObject = true;
 		cursor.textureActive = new Texture2D { name = "active" };
+		cursor.textureWidth = cursor.textureHeight = 16;
 		Engine.mousePosition = new Vector3(1024, 768, 0);
 		Cursor.nextState = Cursor.State.active;
 		Run(0.2f);
 		Assert.True(cursorGo);
 		Assert.Equal(Camera.main.ScreenToWorldPoint(Engine.mousePosition).x, cursorGo.transform.position.x, 3);
 		Assert.Equal(1, sprite.renderer.material.color.a);
-		Assert.Contains(GUI.drawn, d => d.texture == cursor.textureActive);
+		Rect drawn = GUI.drawn.Single(d => d.texture == cursor.textureActive).rect;
+		Assert.True(drawn.width > 0 && drawn.height == drawn.width);
 		Cursor.nextState = Cursor.State.inactive;
 		Run(0.2f);
 		Assert.Equal(cursor.alphaInactive, sprite.renderer.material.color.a);

@@ -88,6 +88,14 @@ public class PlayTests : StageTest
 		});
 		Engine.Step(0.02f);
 		Assert.True(X > x + 0.02f);
+		Run(0.5f);
+		x = X;
+		hero.SendMessage("OnControllerColliderHit", new ControllerColliderHit
+		{
+			collider = Find("Ground").collider, normal = new Vector3(0.643f, 0.766f, 0), point = hero.transform.position
+		});
+		Engine.Step(0.02f);
+		Assert.Equal(x, X, 3);
 
 		GameObject low = Stage.Child(null, "Low", 0, -10);
 		Stage.Box(low, 4, 1);

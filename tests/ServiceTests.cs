@@ -334,7 +334,7 @@ public class ServiceTests : MenuScene
 		Run(65, 0.1f);
 		Assert.Equal("epilogue2", Camera.main.audio.clip.name);
 		Assert.False(Logged("AudioSource.Play sound19"));
-		Run(22, 0.1f);
+		Run(24, 0.1f);
 		int thunder = Engine.log.FindIndex(l => l.StartsWith("AudioSource.Play sound19"));
 		int laugh = Engine.log.FindIndex(l => l.StartsWith("AudioSource.Play sound18"));
 		Assert.True(thunder >= 0 && laugh > thunder);

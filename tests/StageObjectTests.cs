@@ -83,12 +83,12 @@ public class StageObjectTests : StageTest
 		Assert.True(Count("AudioSource.Play sound1 ") >= 3);
 	}
 
-	[Fact]
-	public void TheShooterFiresABurstThatAlternatesSides()
+	static EnemigoDisparador Shooter()
 	{
 		GameObject go = Enemy("Disparador", 35, 0.4f);
 		EnemigoDisparador shooter = go.AddComponent<EnemigoDisparador>();
-		shooter.sprite = Stage.SpriteChild(go, "Sprite", "enemigo-disparador-mover", 1f, null, "enemigo-disparador-parado", 1f, null, "enemigo-disparador-dispara", 0.2f, null);
+		shooter.sprite = Stage.SpriteChild(go, "Sprite", "enemigo-disparador-mover", 1f, null, "enemigo-disparador-parado", 1f, null, "enemigo-disparador-dispara", 0.2f, null,
+			"enemigo-disparador-golpeado", 0.3f, null);
 		shooter.attackArea = Area(go, "AttackArea", 0.6f);
 		shooter.limiteIzquierda = Stage.Child(go, "LimIzq", -2, 0).transform;
 		shooter.limiteDerecha = Stage.Child(go, "LimDer", 2, 0).transform;
@@ -99,15 +99,46 @@ public class StageObjectTests : StageTest
 		Stage.Box(detect, 8, 2, true);
 		detect.AddComponent<DetectArea>();
 		shooter.shoot.GetComponent<Disparo>().lifeTime = 0.5f;
-		PutHero(38, 3);
+		return shooter;
+	}
+
+	static System.Collections.Generic.List<Disparo> Shots(float seconds)
+	{
 		var shots = new System.Collections.Generic.List<Disparo>();
-		for (int i = 0; i < 200; i++)
+		for (int i = 0; i < seconds / 0.02f; i++)
 		{
 			Engine.Step(0.02f);
 			GameObject shot = Find("Disparo(Clone)");
 			if (shot && !shots.Contains(shot.GetComponent<Disparo>())) shots.Add(shot.GetComponent<Disparo>());
 		}
-		Assert.Equal(new[] { Enums.Facing.RIGHT, Enums.Facing.LEFT, Enums.Facing.RIGHT }, shots.Select(d => d.facing).Take(3));
+		return shots;
+	}
+
+	[Fact]
+	public void TheShooterFiresABurstThatAlternatesSides()
+	{
+		Shooter();
+		PutHero(38, 3);
+		Assert.Equal(new[] { Enums.Facing.RIGHT, Enums.Facing.LEFT, Enums.Facing.RIGHT }, Shots(4).Select(d => d.facing).Take(3));
+	}
+
+	[Fact]
+	public void TheShooterTakesAHitSeenWithTheHeroAndFiresAtHimFromAnEdge()
+	{
+		EnemigoDisparador shooter = Shooter();
+		PutHero(33);
+		Run(0.2f);
+		PutHero(38.5f);
+		shooter.SendMessage("OnAttackHit", new Structs.AttackHit { facing = Enums.Facing.LEFT });
+		Engine.Step(0.02f);
+		Assert.True(shooter.sprite.animation.IsPlaying("enemigo-disparador-golpeado"));
+
+		PutHero(33);
+		Run(1.2f);
+		Assert.Empty(Shots(0.1f));
+		Assert.True(shooter.sprite.animation.IsPlaying("enemigo-disparador-parado"));
+		PutHero(38.5f);
+		Assert.Equal(Enums.Facing.RIGHT, Shots(1.5f).First().facing);
 	}
 
 	[Fact]
@@ -209,6 +240,10 @@ public class StageObjectTests : StageTest
 		s2.OnAttackHit(new Structs.AttackHit());
 		Run(0.5f);
 		Assert.True(door2.collider.enabled);
+		s2.reversible = true;
+		s2.OnAttackHit(new Structs.AttackHit());
+		Run(0.5f);
+		Assert.False(door2.collider.enabled);
 	}
 
 	[Fact]
