@@ -34,14 +34,13 @@ namespace UnityEngine
 		[EngineState] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		[EngineState] bool started;
 		public AnimationClip clip;
-		public bool playAutomatically = true;
 
 		/// <summary>Plays the default clip, once, when the object first starts.</summary>
 		internal void AutoPlay()
 		{
 			if (started) return;
 			started = true;
-			if (playAutomatically && clip) Play(clip.name);
+			if (clip) Play(clip.name);
 		}
 
 		internal void CopyStates(Animation from)
