@@ -164,7 +164,6 @@ public class DownloadManager : MonoBehaviour {
 			sceneToGoSuccess = Constants.LEVEL_MAINMENU;
 			sceneToGoError = string.Empty;
 			retryLimit = 0;
-			sceneToGoError = string.Empty;
 			useEmptyScene = false;
 
 			firstDownload = false;

@@ -287,17 +287,12 @@ public class EnemigoArania : MonoBehaviour
     {
         isChasing = true;
         forgetTimer  = forgetTime;
-        float playerx;
-        playerx = player.position.x;
-        float longitud;
-        float posEn;
-        posEn =  this.transform.position.x;
-        longitud = Mathf.Abs(playerx-posEn); 
+        float longitud = Mathf.Abs(player.position.x - transform.position.x);
         // Within playerTooClose the spider keeps its facing so it does not flip back and forth
         // over the player.
         if(longitud>playerTooClose){
 			nextFacing = chaseDirection = 
-				player.position.x < base.transform.position.x 
+				player.position.x < transform.position.x 
 					? Enums.Facing.LEFT 
 						: Enums.Facing.RIGHT;
 		} else {

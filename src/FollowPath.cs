@@ -86,7 +86,7 @@ public class FollowPath : MonoBehaviour
 				// Leaving initial places the platform on the first waypoint, so its scene position
 				// is ignored.
 				transform.position = firstWaypoint.transform.position;
-				nextWaypoint = (firstWaypoint.GetComponent(typeof(Waypoint)) as Waypoint).next;
+				nextWaypoint = firstWaypoint.next;
 				reachedWaypoint = false;
 			}
 			

@@ -116,13 +116,8 @@ public class HUD : MonoBehaviour
 			return;
 		}
 
-		Vector2 position1 = coinsPosition1;
-		Vector2 position2 = Utils2.WorldToGUI(coins1.position);
-		
-		Vector2 position = coinsPosition2;
-		Vector2 position12 = Utils2.WorldToGUI(coins2.position);
 		// The label spans the rectangle between the two markers.
-		Rect rect = new Rect(position1.x, (int)(position1.y), Mathf.Abs(position.x - position1.x), Mathf.Abs(position.y - position1.y));
+		Rect rect = new Rect(coinsPosition1.x, (int)coinsPosition1.y, Mathf.Abs(coinsPosition2.x - coinsPosition1.x), Mathf.Abs(coinsPosition2.y - coinsPosition1.y));
 		int total = GameState.CollectedCoinsTotal();
 		string text = string.Format("{0:000}", total);
 		GUI.Label(rect, text, coinsStyle);

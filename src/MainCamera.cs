@@ -154,7 +154,7 @@ public class MainCamera : MonoBehaviour
 			if (cameraLimit != null) {
 				Bounds bounds = cameraLimit.collider.bounds;
 				_limits = new Rect (bounds.min.x, bounds.min.y, bounds.size.x, bounds.size.y);
-				CameraLimit c = cameraLimit.GetComponent (typeof(CameraLimit)) as CameraLimit;
+				CameraLimit c = cameraLimit.GetComponent<CameraLimit> ();
 				_useLeft = c.left;
 				_useRight = c.right;
 				_useTop = c.top;

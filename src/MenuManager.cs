@@ -276,7 +276,7 @@ public class MenuManager : MonoBehaviour
 			//////
 			// First we need to process the exit of the state.
 
-			if ((state == State.initial))
+			if (state == State.initial)
 			{
 				// Every screen is forced to the end of its "out" animation so that all of them
 				// start hidden, whatever the scene had saved.
@@ -325,7 +325,7 @@ public class MenuManager : MonoBehaviour
 			{
 				// Leaving initial fades the fader in. Every other transition turns the fader off
 				// instead.
-				if ((state == State.initial))
+				if (state == State.initial)
 				{
 					Utils2.Play(fader.animation, "fade-in", fadeTime);
 				}

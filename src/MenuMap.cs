@@ -138,7 +138,7 @@ public class MenuMap : MonoBehaviour {
 		Debug.Log ( "Find " + boton );
 		// Marks the current stage's button by copying texture2 into texture1; if no button matches
 		// the path, the map shows no marker.
-		Transform t = transform.Find( "Mundo" +  world + "/BotonNivel-" + world + "-" + stage );
+		Transform t = transform.Find( boton );
 		
 		if (t)
 		{
@@ -385,10 +385,7 @@ public class MenuMap : MonoBehaviour {
 			if (nextState == State.transition)
 			{
 				// destino
-				bool a = (transitionNextState != State.confirm);
-				bool b = (transitionNextState != State.noCoins);
-				bool c = transitionNextState != State.confirmFacebook;
-				bool nextIsNotMsg = a && b && c;
+				bool nextIsNotMsg = transitionNextState != State.confirm && transitionNextState != State.noCoins && transitionNextState != State.confirmFacebook;
 				// World-to-world animations and dialog-out animations run only when the target is
 				// not another dialog.
 				if ( nextIsNotMsg )
@@ -496,10 +493,7 @@ public class MenuMap : MonoBehaviour {
 				}
 				
 				// hacer visible el mensaje
-				bool a2 = (state != State.confirm);
-				bool b2 = (state != State.noCoins);
-				bool c2 = state != State.confirmFacebook;
-				bool confirmIsNotMsg = a2 && b2 && c2;
+				bool confirmIsNotMsg = state != State.confirm && state != State.noCoins && state != State.confirmFacebook;
 				// The dialog-in animation plays only when coming from a non-dialog state, so one
 				// dialog never opens on top of another.
 				if ( confirmIsNotMsg )
@@ -659,7 +653,7 @@ public class MenuMap : MonoBehaviour {
 		if (showGUI)
 		{
 			Vector2 p1 = Utils2.WorldToGUI(totalCoins1.position);
-			Vector3 p2 = Utils2.WorldToGUI(totalCoins2.position);
+			Vector2 p2 = Utils2.WorldToGUI(totalCoins2.position);
             float w = Mathf.Abs(p2.x - p1.x);
             float h = Mathf.Abs(p2.y - p1.y);
             Rect rect = new Rect(p1.x, p1.y, w, h);

@@ -35,7 +35,7 @@ public class MenuPause : MonoBehaviour {
 	void Update () {
 		
 		// Escape acts the same as the resume button.
-		if (Input.GetKeyDown((KeyCode.Escape)))
+		if (Input.GetKeyDown(KeyCode.Escape))
 		{
 			OnButtonDown(ButtonId.resume);
 		}

@@ -37,7 +37,7 @@ public class MoveCamera : MonoBehaviour
 			foreach (Touch t in Input.touches) {
 				RaycastHit hit;
 				Vector3 rayOrigin = Camera.main.ScreenToWorldPoint (t.position);
-				LayerMask mask = (LayerMask)(1 << Constants.LayerMoveCamera);
+				LayerMask mask = 1 << Constants.LayerMoveCamera;
 				// Only a touch that begins on this object's collider starts a pan; the last
 				// matching finger in a frame wins.
 				if (t.phase == TouchPhase.Began && Physics.Raycast (rayOrigin, Vector3.forward, out hit, Mathf.Infinity, mask) && hit.transform == transform) {

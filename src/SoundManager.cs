@@ -157,7 +157,7 @@ public class SoundManager : MonoBehaviour
     {
         GameObject gameObj = new GameObject("One shot audio");
         gameObj.transform.position = position;
-        AudioSource audioSource = (AudioSource)gameObj.AddComponent<AudioSource>();
+        AudioSource audioSource = gameObj.AddComponent<AudioSource>();
         audioSource.clip = clip;
         audioSource.volume = volume;
         audioSource.Play();

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using System.Security.Cryptography.X509Certificates;
 
 public class Utils2 {
 	

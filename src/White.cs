@@ -194,7 +194,7 @@ public class White : MonoBehaviour
 		nextFacing = FacingState.RIGHT;
 		moveState = MoveState.Stand;
 		nextMoveState = MoveState.Stand;
-		controller = (CharacterController)GetComponent("CharacterController");
+		controller = GetComponent<CharacterController>();
 		speedX = Constants.TriggerSpeed;
 		speedY = Constants.ContactSpeed;
 		wantsJump = false;

@@ -91,7 +91,6 @@ public class Cursor : MonoBehaviour {
 		Camera cam = (myCamera == null ? Camera.main : myCamera);
 		var screenPos = cam.ScreenToWorldPoint(Input.mousePosition);
 		var target = new Vector3(screenPos.x, screenPos.y, pos.z); // don't adjust z
-		pos = transform.position;
 		Vector3 dist = target - pos;
 		if(dist.magnitude > 0) {
 			// Moves a share of the remaining distance each frame, easing toward the target;
