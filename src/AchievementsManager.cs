@@ -123,14 +123,14 @@ public class AchievementsManager : MonoBehaviour {
 			return;
 		}
 
-		// Any world other than 1 to 3 leaves b false and the message empty, and no flag is
-		// recorded.
-		bool b = false;
-		b |= (world == 1) && this.stageCompletedW1[stage-1];
-		b |= (world == 2) && this.stageCompletedW2[stage-1];
-		b |= (world == 3) && this.stageCompletedW3[stage-1];
+		// Any world other than 1 to 3 leaves alreadyCompleted false and the message empty, and no
+		// flag is recorded.
+		bool alreadyCompleted = false;
+		alreadyCompleted |= (world == 1) && this.stageCompletedW1[stage-1];
+		alreadyCompleted |= (world == 2) && this.stageCompletedW2[stage-1];
+		alreadyCompleted |= (world == 3) && this.stageCompletedW3[stage-1];
 		
-		if (!b) {
+		if (!alreadyCompleted) {
 			Debug.Log("Achievement: Stage completed W" + world + " S" + stage);
 			string msg = string.Empty;
 			if (world == 1) {

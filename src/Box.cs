@@ -35,7 +35,7 @@ public class Box : MonoBehaviour {
     Enums.Facing chaseDirection;
     public int initialZone = 3;
 
-    Vector3 slideSpeed2;
+    Vector3 slideSpeedVector;
 
 	// Use this for initialization
 	void Start () 
@@ -75,9 +75,9 @@ public class Box : MonoBehaviour {
 		// Horizontal movement
 		
 		Vector3 accum = new Vector3(speedX, speedY, 0);
-		// Moves even while Hitted; slideSpeed2 adds the slope slide worked out in
+		// Moves even while Hitted; slideSpeedVector adds the slope slide worked out in
 		// OnControllerColliderHit.
-		controller.Move((accum + slideSpeed2) * Time.deltaTime);
+		controller.Move((accum + slideSpeedVector) * Time.deltaTime);
 		
 		// Deceleration
 		if (Mathf.Abs(speedX) > 0)		
@@ -170,11 +170,11 @@ public class Box : MonoBehaviour {
                 normal.x <= 0 ? 90 : -90,
                 new Vector3(0, 0, 1));
 
-            slideSpeed2 = quat * normal * slideSpeed;
+            slideSpeedVector = quat * normal * slideSpeed;
         }
         else
         {
-            slideSpeed2 = Vector3.zero;
+            slideSpeedVector = Vector3.zero;
         } 
     }
 }

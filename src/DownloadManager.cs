@@ -206,24 +206,24 @@ public class DownloadManager : MonoBehaviour {
 		}
 
 
-		// Despite its name, needsLoad ends up true only when every requested bundle is already
-		// cached. It is only logged.
-		bool needsLoad = true;
+		// allCached ends up true only when every requested bundle is already cached. It is only
+		// logged.
+		bool allCached = true;
 
 		if (!musicCached && needsMusic) {
-			needsLoad = false;
+			allCached = false;
 		}
 		if (!world1Cached && needsWorld1) {
-			needsLoad = false;
+			allCached = false;
 		}
 		if (!world2Cached && needsWorld2) {
-			needsLoad = false;
+			allCached = false;
 		}
 		if (!world3Cached && needsWorld3) {
-			needsLoad = false;
+			allCached = false;
 		}
 
-		Debug.Log ("All cached: " + needsLoad);
+		Debug.Log ("All cached: " + allCached);
 
 		this.blankScreenTimer = this.blankScreenLimit;
 		// The child objects are hidden and a white background is shown for blankScreenLimit

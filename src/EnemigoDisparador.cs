@@ -29,7 +29,7 @@ public class EnemigoDisparador : MonoBehaviour {
 	private int hitsLeft;
 	private bool died;
 	public GameObject shoot;
-	private GameObject shoot2;
+	private GameObject shootInst;
 	public Transform markerShoot;
 	[Range(0f, 20f)]
 	public float cooldown = 1f;
@@ -222,8 +222,8 @@ public class EnemigoDisparador : MonoBehaviour {
 
 					// Each shot flips facing, so a burst alternates left and right; the marker is
 					// moved to the new side at the end of the frame.
-					shoot2 = (GameObject) Instantiate(shoot, markerShoot.transform.position, Quaternion.identity);
-					shoot2.GetComponent<Disparo>().facing = facing;
+					shootInst = (GameObject) Instantiate(shoot, markerShoot.transform.position, Quaternion.identity);
+					shootInst.GetComponent<Disparo>().facing = facing;
 					
 					//disparo sentido al contrario
 					if(facing == Enums.Facing.LEFT) {
@@ -239,7 +239,7 @@ public class EnemigoDisparador : MonoBehaviour {
 					}
 					
 					// Shots live 4 seconds at most, even if they hit nothing.
-					Destroy(shoot2, 4f);
+					Destroy(shootInst, 4f);
 					
 					shootsLeft -= 1;
 					

@@ -218,13 +218,13 @@ public class GameState
 		levelLocks[(Constants.StagesPerWorld * (world - 1) + (stage - 1))] = stageLock;
 	}
 	
-	public static void SetFacebookLock(int world, int stage, bool value2)
+	public static void SetFacebookLock(int world, int stage, bool locked)
 	{
 		// Here index is 1-based, unlike the coin and lock arrays; e.g. world 1 stage 1 gives
 		// facebookLock01.
 		int index = (world - 1) * Constants.StagesPerWorld + stage;
 		string key = "facebookLock" + string.Format("{0:00}", index);
-		PlayerPrefs.SetInt(key, value2 ? 1 : 0);
+		PlayerPrefs.SetInt(key, locked ? 1 : 0);
 	}
 	
 	public static bool GetFacebookLock(int world, int stage)

@@ -58,7 +58,7 @@ public class LevelManager : MonoBehaviour
 		GameState.SetCurrentStage (world, stage);
 
 		// The Resources copy is the default, and it is replaced when a music bundle is present.
-		Object assetClip = Resources.Load(soundPrefab);
+		Object soundManagerPrefab = Resources.Load(soundPrefab);
 
 		// Obtener musica correcta
 		if (DownloadManager.musicBundle != null) {
@@ -69,10 +69,10 @@ public class LevelManager : MonoBehaviour
 			if (slashIndex >= 0) {
 				assetName = soundPrefab.Substring(slashIndex + 1);
 			}
-			assetClip = DownloadManager.musicBundle.Load(assetName);
+			soundManagerPrefab = DownloadManager.musicBundle.Load(assetName);
 		}
 
-		GameObject soundManagerObject = (GameObject)Instantiate(assetClip, Vector3.zero, Quaternion.identity);
+		GameObject soundManagerObject = (GameObject)Instantiate(soundManagerPrefab, Vector3.zero, Quaternion.identity);
 		soundManagerObject.name = "SoundManager";
 		soundManager = soundManagerObject;
 		// musicIndex is a serialized field, so the inspector value is already set when Start runs.

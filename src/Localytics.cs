@@ -43,14 +43,14 @@ public class Localytics : MonoBehaviour {
 	/// <summary>
 	/// A null attribute map sends a plain event instead of an event with attributes.
 	/// </summary>
-	public void TagEvent(string name, Dictionary<string, string> params2 = null) {
+	public void TagEvent(string name, Dictionary<string, string> attributes = null) {
 		
 		Debug.Log("Tag Event " + name);
-		if (params2 == null) {
+		if (attributes == null) {
 			LocalyticsAndroid.tagEvent(name);
 		}
 		else {
-			LocalyticsAndroid.tagEventWithAttributes(name, params2);
+			LocalyticsAndroid.tagEventWithAttributes(name, attributes);
 		}
 		
 	}

@@ -29,13 +29,13 @@ public class SoundManager : MonoBehaviour
     /// Maps a sound name to a fixed slot in sounds, so the inspector array must keep this order and
     /// hold at least 25 clips; unknown names play nothing.
     /// </summary>
-    public void Play(string audioC)
+    public void Play(string soundName)
     {
         AudioClip toPlay = null;
 
         float volume = 1.0f;
 
-        switch (audioC)
+        switch (soundName)
         {
             case "coin":
                 toPlay = sounds[0];
@@ -143,7 +143,7 @@ public class SoundManager : MonoBehaviour
             // Parenting to the camera keeps the one-shot audio at the listener while the camera
             // moves.
             src.transform.parent = Camera.main.transform;
-            if (audioC == "whiteWalking")
+            if (soundName == "whiteWalking")
             {
                 stepSound = src.gameObject;
                 UnityEngine.Object.Destroy(stepSound, 0.3f);

@@ -91,7 +91,7 @@ public class Sprite : MonoBehaviour {
 	public void SetFacing(Enums.Facing _facing) {
 		// Facing left mirrors the X offset and flips the texture horizontally with a negative U
 		// scale.
-		float magic = (_facing == Enums.Facing.LEFT) ? -1 : 1;
+		float sign = (_facing == Enums.Facing.LEFT) ? -1 : 1;
 		if (!dontAdjust) {
 			float offsetX = 0;
 			float offsetY = 0;
@@ -110,9 +110,9 @@ public class Sprite : MonoBehaviour {
 				offsetZ = frameset.offsetZ;
 			}
 			
-			transform.localPosition = new Vector3(magic * offsetX * Constants.PIXEL_SIZE, offsetY * Constants.PIXEL_SIZE, offsetZ * Constants.ZOFFSET_UNIT_SIZE);
+			transform.localPosition = new Vector3(sign * offsetX * Constants.PIXEL_SIZE, offsetY * Constants.PIXEL_SIZE, offsetZ * Constants.ZOFFSET_UNIT_SIZE);
 		}
-		renderer.material.SetTextureScale("_MainTex", new Vector2(magic, 1));
+		renderer.material.SetTextureScale("_MainTex", new Vector2(sign, 1));
 		facing = _facing;
 	}
 	

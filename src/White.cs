@@ -1066,15 +1066,15 @@ public class White : MonoBehaviour
 		}
 
 		// Rebote en techos.
-		bool isEmpty = hit.normal.y<0 && (layer==Constants.LayerSolidPlatforms ||
+		bool isCeiling = hit.normal.y<0 && (layer==Constants.LayerSolidPlatforms ||
 			layer==Constants.LayerBoxes);
-		if(isEmpty && layer == Constants.LayerSolidPlatforms &&
+		if(isCeiling && layer == Constants.LayerSolidPlatforms &&
 			hit.collider.GetType().ToString() == "UnityEngine.MeshCollider") {
 			// No hay techo.
-			isEmpty = false;
+			isCeiling = false;
 		}
 		
-		if(isEmpty) {
+		if(isCeiling) {
 			hittedCeiling = true;
 		}
 	}
