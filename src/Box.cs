@@ -163,7 +163,7 @@ public class Box : MonoBehaviour {
         // cos(80°)≈0.17, so surfaces whose normal x is above that slide the box down along the
         // slope tangent.
         if (normal.y > 0 &&
-            Mathf.Abs(normal.x) > Mathf.Cos(0.017453292f * slideAngle))
+            Mathf.Abs(normal.x) > Mathf.Cos(Mathf.Deg2Rad * slideAngle))
         {
             // Rotating the normal by ±90° about z gives the downhill direction along the surface.
             Quaternion quat = Quaternion.AngleAxis(

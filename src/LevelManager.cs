@@ -115,7 +115,7 @@ public class LevelManager : MonoBehaviour
 			}
 		}
 
-		if (Flags.usesRateScreen && stage == 5) {
+		if (Flags.usesRateScreen && stage == Constants.StagesPerWorld) {
 			// Nos quedamos en uno de los niveles 5, así que habilitamos la ventana de rate
 			PlayerPrefs.SetInt ("canShowRateScreen", 1);
 		}
