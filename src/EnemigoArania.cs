@@ -192,7 +192,7 @@ public class EnemigoArania : MonoBehaviour
 
 			case State.Hitted:
 			// The attack area stays off once the spider has died.
-			attackArea.collider.enabled = died ? false : true;
+			attackArea.collider.enabled = !died;
 
 			if (spriteEndAnim)	
 			{

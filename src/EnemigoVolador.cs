@@ -126,7 +126,7 @@ public class EnemigoVolador : MonoBehaviour {
 
 			else if(state == State.Hitted) {
 
-				attackArea.collider.enabled = died ? false : true;
+				attackArea.collider.enabled = !died;
 
 				if(spriteEndAnim) {
 

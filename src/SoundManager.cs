@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class SoundManager : MonoBehaviour
@@ -13,8 +12,6 @@ public class SoundManager : MonoBehaviour
 
     
 
-    private static Dictionary<string, int> n = new Dictionary<string, int>();
-    
     void Start()
     {
 
